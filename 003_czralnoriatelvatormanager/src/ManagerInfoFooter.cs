@@ -1,0 +1,38 @@
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace cz.ralnoria.telvator.manager
+{
+    class ManagerInfoFooter : UserControl
+    {
+        private Pen p1 = new Pen(Color.FromArgb(166, 219, 189));
+        private Pen p2 = new Pen(Color.FromArgb(64, 177, 113));
+
+        public ManagerInfoFooter()
+            : base()
+        {
+            // ResizeRedraw is needed because the lines and picture depend on Width.
+            this.SetStyle(ControlStyles.ResizeRedraw
+                | ControlStyles.AllPaintingInWmPaint
+                | ControlStyles.OptimizedDoubleBuffer, true);
+        }
+
+        /// <summary>
+        /// Draw order matters: background, logo, then the two-tone separator at y 25 and 26, and
+        /// the picture 100 px from the right edge.
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            Brush b = new SolidBrush(BackColor);
+
+            e.Graphics.FillRectangle(b, 0, 0, this.Width, this.Height);
+
+            e.Graphics.DrawImage(Properties.Resources.ralnoria_logo, 10, 5);
+
+            e.Graphics.DrawLine(p1, 7, 25, Width, 25);
+            e.Graphics.DrawLine(p2, 7, 26, Width, 26);
+
+            e.Graphics.DrawImage(Properties.Resources.telvator_obrazek, this.Width - 100, 45);
+        }
+    }
+}
