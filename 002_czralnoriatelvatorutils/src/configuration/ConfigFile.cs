@@ -12,6 +12,11 @@ namespace cz.ralnoria.telvator.utils.configuration
 	{
 		private const string configDirNoDot = "telvator";
 		private const string configDir = "." + configDirNoDot;
+
+		/// <summary>
+		/// Separates the parts of a key path.
+		/// </summary>
+		public const string PathSeparator = ".";
 	
 		private readonly ConfigFileContents contents;
 
