@@ -1,7 +1,5 @@
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using cz.ralnoria.telvator.certificates;
-using cz.ralnoria.telvator.context;
 
 namespace cz.ralnoria.telvator.pkcs11
 {

@@ -1,6 +1,5 @@
 using System;
 
-using cz.ralnoria.telvator.pkcs11.utils;
 
 namespace cz.ralnoria.telvator.pkcs11
 {

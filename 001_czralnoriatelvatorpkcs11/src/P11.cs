@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace cz.ralnoria.telvator.pkcs11
 {
-    class P11 {
+    partial class P11 {
         public const UInt32 CKM_RSA_PKCS_KEY_PAIR_GEN  = 0x00000000;
         public const UInt32 CKM_RSA_PKCS               = 0x00000001;
         public const UInt32 CKM_RSA_9796               = 0x00000002;

@@ -1,4 +1,4 @@
-using cz.ralnoria.telvator.pkcs11.P11;
+using static cz.ralnoria.telvator.pkcs11.P11;
 
 namespace cz.ralnoria.telvator.pkcs11
 {

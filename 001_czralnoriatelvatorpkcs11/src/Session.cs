@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Runtime.InteropServices;
-using cz.ralnoria.telvator.pkcs11.P11;
+using static cz.ralnoria.telvator.pkcs11.P11;
 
 namespace cz.ralnoria.telvator.pkcs11
 {

@@ -1,5 +1,5 @@
 using System;
-using cz.ralnoria.telvator.pkcs11.P11;
+using static cz.ralnoria.telvator.pkcs11.P11;
 
 namespace cz.ralnoria.telvator.pkcs11.gemaltonet
 {

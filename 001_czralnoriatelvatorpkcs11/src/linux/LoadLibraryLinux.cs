@@ -1,18 +1,18 @@
 using System;
 using System.Runtime.InteropServices;
-using cz.ralnoria.telvator.pkcs11.P11;
+using static cz.ralnoria.telvator.pkcs11.P11;
 
 namespace cz.ralnoria.telvator.pkcs11.linux
 {
     class LoadPkcsUnixDl : ILoadPkcsLibrary
     {
-        [DllImport("libdl.so", CharSet = CharSet.Ansi)]
-        private static extern string dlerror();
-        [DllImport("libdl.so", CharSet = CharSet.Ansi)]
+        [DllImport("libdl.so.2", CharSet = CharSet.Ansi)]
+        private static extern IntPtr dlerror();
+        [DllImport("libdl.so.2", CharSet = CharSet.Ansi)]
         private static extern IntPtr dlopen(string filename, int flag);
-        [DllImport("libdl.so", CharSet = CharSet.Ansi)]
+        [DllImport("libdl.so.2", CharSet = CharSet.Ansi)]
         private static extern IntPtr dlsym(IntPtr handle, string symbol);
-        [DllImport("libdl.so", CharSet = CharSet.Ansi)]
+        [DllImport("libdl.so.2", CharSet = CharSet.Ansi)]
         private static extern int dlclose(IntPtr handle);
 
         const int RTLD_LAZY = 0x00001;
@@ -25,7 +25,7 @@ namespace cz.ralnoria.telvator.pkcs11.linux
             IntPtr h = dlopen(path, RTLD_NOW);
             if (h != IntPtr.Zero) return h;
             // The dlerror text becomes the exception message.
-            throw new Exception(dlerror());
+            throw new Exception(Marshal.PtrToStringAnsi(dlerror()));
         }
 
         public IntPtr GetProcPtr(IntPtr hModule, string procName)

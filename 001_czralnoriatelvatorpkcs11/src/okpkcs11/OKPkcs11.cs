@@ -3,8 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using cz.ralnoria.telvator.utils;
-using cz.ralnoria.telvator.utils.PKCS11;
-using cz.ralnoria.telvator.pkcs11.P11;
+using static cz.ralnoria.telvator.pkcs11.P11;
 
 namespace cz.ralnoria.telvator.pkcs11.okpkcs11
 {

@@ -67,7 +67,7 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         /// </summary>
         internal override void AddReservedSizeToTemplate(int reservedSize, AttributeTemplate t)
         {
-            t.AddULONG(Pkcs11ModuleBase.CKA_VENDOR_DEFINED, (uint)reservedSize);
+            t.AddULONG(P11.CKA_VENDOR_DEFINED, (uint)reservedSize);
         }
 
         public override bool CanSetPuk

@@ -1,9 +1,9 @@
 using System;
 
 using System.Windows.Forms;
-using cyteza.ralnoria.telvator.pkcs11.Properties;
+using cz.ralnoria.telvator.pkcs11.Properties;
 
-namespace cyteza.ralnoria.telvator.pkcs11.configuration
+namespace cz.ralnoria.telvator.pkcs11.configuration
 {
     /// <summary>
     /// Menu item listing configured modules, each tagged with its module id, followed by a

@@ -4,7 +4,7 @@ using System.Text;
 
 using System.Runtime.InteropServices;
 
-namespace cyteza.ralnoria.telvator.pkcs11
+namespace cz.ralnoria.telvator.pkcs11
 {
     internal struct Attribute
     {

@@ -4,15 +4,15 @@ using System.Text;
 
 using System.Windows.Forms;
 
-using cyteza.ralnoria.telvator.utils;
-using cyteza.ralnoria.telvator.utils.configuration;
+using cz.ralnoria.telvator.utils;
+using cz.ralnoria.telvator.utils.configuration;
 using System.Reflection;
 
-using cyteza.ralnoria.telvator.pkcs11.okpkcs11;
-using cyteza.ralnoria.telvator.pkcs11.gemaltonet;
-using cyteza.ralnoria.telvator.pkcs11.Properties;
+using cz.ralnoria.telvator.pkcs11.okpkcs11;
+using cz.ralnoria.telvator.pkcs11.gemaltonet;
+using cz.ralnoria.telvator.pkcs11.Properties;
 
-namespace cyteza.ralnoria.telvator.pkcs11.configuration
+namespace cz.ralnoria.telvator.pkcs11.configuration
 {
     /// <summary>
     /// Represents a PKCS#11 driver. The class mimics enums but is not enum so 

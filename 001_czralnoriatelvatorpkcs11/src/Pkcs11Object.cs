@@ -4,9 +4,9 @@ using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 
-using cyteza.ralnoria.telvator;
+using cz.ralnoria.telvator;
 
-namespace cyteza.ralnoria.telvator.pkcs11
+namespace cz.ralnoria.telvator.pkcs11
 {
     /// <summary>
     /// Represents PKCS11 object stored on token
