@@ -24,6 +24,7 @@ namespace cz.ralnoria.telvator.utils.card {
         public BackupRestoreDlg() {
             InitializeComponent();
             pages.Add(page1);
+            pages.Add(new wizardpages.BackupRestorePage2());
         }
 
         public string FilePath {

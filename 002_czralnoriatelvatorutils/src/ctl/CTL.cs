@@ -174,9 +174,8 @@ namespace cz.ralnoria.telvator.utils.ctl
                 Id = internalCardType.Id;
                 IsJavaCard = (internalCardType.IsJavaCard > 0);
                 Name = Encoding.UTF8.GetString(internalCardType.CardName);
-                // Cuts the fixed 64-byte name at the first null; a name with no null makes IndexOf
-                // return -1 and Substring throw.
-                Name = Name.Substring(0, Name.IndexOf("\0"));
+                // Cuts the fixed 64-byte name at the first null, if it has one.
+                Name = Name.Split('\0')[0];
             }
         }
 

@@ -116,7 +116,7 @@ namespace cz.ralnoria.telvator.utils.gui {
             if (DoubleClickCustomHandler != null) {
                 DoubleClickCustomHandler(this, item.Tag as X509Certificate2);
             } else {
-                X509Certificate2UI.DisplayCertificate(item.Tag as X509Certificate2, this.Handle);
+                ViewCertificateOKSCrypt.Display(item.Tag as X509Certificate2, this);
             }
         }
     }

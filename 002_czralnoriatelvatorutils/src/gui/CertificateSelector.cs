@@ -355,13 +355,13 @@ namespace cz.ralnoria.telvator.utils.gui
         {
             // The item under the context menu carries its certificate in Tag.
             X509Certificate2 cert = (X509Certificate2)this.lstSource.ItemForMenu.Tag;
-            X509Certificate2UI.DisplayCertificate(cert, this.Handle);
+            ViewCertificateOKSCrypt.Display(cert, this);
         }
 
         private void showDetailsToolStripMenuItem1_Click(object sender, EventArgs e)
         {
             X509Certificate2 cert = (X509Certificate2)this.lstDest.ItemForMenu.Tag;
-            X509Certificate2UI.DisplayCertificate(cert, this.Handle);
+            ViewCertificateOKSCrypt.Display(cert, this);
         }
 
         private void pkcsProvider_PkcsCertificateListUpdate(object sender, EventArgs e)
