@@ -9,7 +9,6 @@ namespace cz.ralnoria.telvator.manager
     using cz.ralnoria.telvator.manager.card;
     using cz.ralnoria.telvator.manager.dialogs;
     using cz.ralnoria.telvator.manager.windows;
-    using cz.ralnoria.telvator.manager.winreg;
     using cz.ralnoria.telvator.manager.Properties;
     using cz.ralnoria.telvator.utils;
     using cz.ralnoria.telvator.utils.gui;
@@ -35,6 +34,7 @@ namespace cz.ralnoria.telvator.manager
         private ToolStripContainer toolStripKontejner;
         private ToolStripMenuItem fileToolStripMenuItem;
         private ToolStripMenuItem exitToolStripMenuItem;
+        private ToolStripMenuItem settingsToolStripMenuItem;
         private ToolStripMenuItem pKIObjectsToolStripMenuItem;
         private ToolStripMenuItem dataObjectsToolStripMenuItem;
         private ToolStripMenuItem pINAndPUKToolStripMenuItem;
@@ -84,11 +84,12 @@ namespace cz.ralnoria.telvator.manager
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ManagerMain));
             this.toolStripKontejner = new System.Windows.Forms.ToolStripContainer();
-            this.statusBar = new cz.ralnoria.telvator.utils.gui.MainStatusBar();
+            this.statusBar = new MainStatusBar();
             this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
             this.mainMenu = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.settingsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.pKIObjectsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.importPKCS12ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.importcertificateToKeyPairToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -184,6 +185,7 @@ namespace cz.ralnoria.telvator.manager
             // fileToolStripMenuItem
             // 
             this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.settingsToolStripMenuItem,
             this.exitToolStripMenuItem});
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             resources.ApplyResources(this.fileToolStripMenuItem, "fileToolStripMenuItem");
@@ -193,6 +195,12 @@ namespace cz.ralnoria.telvator.manager
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
             resources.ApplyResources(this.exitToolStripMenuItem, "exitToolStripMenuItem");
             this.exitToolStripMenuItem.Click += new System.EventHandler(this.exitToolStripMenuItem_Click);
+            // 
+            // settingsToolStripMenuItem
+            // 
+            this.settingsToolStripMenuItem.Name = "settingsToolStripMenuItem";
+            this.settingsToolStripMenuItem.Text = "&Settings...";
+            this.settingsToolStripMenuItem.Click += new System.EventHandler(this.settingsToolStripMenuItem_Click);
             // 
             // pKIObjectsToolStripMenuItem
             // 

@@ -8,7 +8,6 @@ namespace cz.ralnoria.telvator.manager
     using cz.ralnoria.telvator.manager.card;
     using cz.ralnoria.telvator.manager.dialogs;
     using cz.ralnoria.telvator.manager.windows;
-    using cz.ralnoria.telvator.manager.winreg;
     using cz.ralnoria.telvator.manager.Properties;
     using cz.ralnoria.telvator.utils;
     using cz.ralnoria.telvator.utils.gui;
@@ -48,6 +47,14 @@ namespace cz.ralnoria.telvator.manager
             this.pkcsModules.BeforeUnloadModule += pkcsModules_BeforeUnloadModule;
             this.pkcsModules.AfterUnloadModule += pkcsModules_AfterUnloadModule;
             this.pkcsModules.ModuleLoaded += pkcsModules_ModuleLoaded;
+
+            // The module switch menu sits before Help; the selector fills it when it reads the
+            // module list.
+            PkcsModulesMenuItem modulesMenu = new PkcsModulesMenuItem();
+            modulesMenu.Text = "PKCS#11 &module";
+            modulesMenu.SetDefaultText = "Set as default";
+            mainMenu.Items.Insert(mainMenu.Items.IndexOf(helpToolStripMenuItem), modulesMenu);
+            this.pkcsModules.AddUI(modulesMenu);
 
             cardOpToolStrip.ImageList = bigButtonImages;
 
@@ -153,8 +160,17 @@ namespace cz.ralnoria.telvator.manager
             Invoke(new VoidFunc(UIAfterUnloadModule));
         }
 
+        /// <summary>
+        /// The user certificate manager works with the Windows certificate store and crypt32, so
+        /// it is offered on Windows only.
+        /// </summary>
         private void checkPowerUserMenuItems()
         {
+            if (platform != TelvaTorPlatform.WINDOWS)
+                return;
+            ToolStripMenuItem miUserCertMgr = new ToolStripMenuItem(Resources.miUserCertMgr);
+            miUserCertMgr.Click += miUserCertMgr_Click;
+            fileToolStripMenuItem.DropDownItems.Insert(0, miUserCertMgr);
         }
 
         private void miUserCertMgr_Click(object sender, EventArgs e)

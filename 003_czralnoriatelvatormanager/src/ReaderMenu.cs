@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using cz.ralnoria.telvator.pkcs11;
-using cz.ralnoria.telvator.pkcs11.cims;
 using cz.ralnoria.telvator.manager.card;
 
 namespace cz.ralnoria.telvator.manager

@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using cz.ralnoria.telvator.manager.Properties;
 using cz.ralnoria.telvator.manager.dialogs;
+using DataObject = cz.ralnoria.telvator.pkcs11.DataObject;
 
 namespace cz.ralnoria.telvator.manager.card
 {
@@ -107,10 +108,14 @@ namespace cz.ralnoria.telvator.manager.card
             }
 
             CardDataObjectEncryptor enc = new CardDataObjectEncryptor();
-            // ReadData can return null here; that value goes on to CreateBackupFile unchecked.
+            // ReadData has already shown the error when it gives null.
             enc.Contents = ReadData(managerPanel);
+            if (enc.Contents == null)
+            {
+                return;
+            }
             enc.AppId = Info.AppId;
-            enc.Label = Info.Label;
+            enc.Label = Info.Label ?? "";
             // The backup stores visibility as public, the reverse of the card's private flag.
             enc.IsPublic = !Info.IsPrivate;
             // The reserved size, not the current content length, is kept as the limit for a

@@ -1,4 +1,3 @@
-using cz.ralnoria.telvator.pkcs11.cims.pki;
 using cz.ralnoria.telvator.pkcs11;
 using System.Security.Cryptography.X509Certificates;
 

@@ -30,7 +30,7 @@ namespace cz.ralnoria.telvator.manager.card
                 // Only applet versions starting with "3" are accepted; a missing or other version
                 // is reported as an unrecognised token.
                 if(generalInfo.AppVersion == null || !generalInfo.AppVersion.StartsWith("3")) {
-                    throw Pkcs11Exception.CreateUnknown((uint)Pkcs11Defs.ErrorCode.CKR_TOKEN_NOT_RECOGNIZED);
+                    throw Pkcs11Exception.CreateUnknown(Pkcs11Exception.TOKEN_NOT_RECOGNIZED);
                 }
 
                 // The session is opened only after the version check, so unsupported cards never
@@ -63,8 +63,8 @@ namespace cz.ralnoria.telvator.manager.card
             try
             {
 	            tokInfo = slot.GetTokenInfo();
-	            generalInfo.HasProtectedAuthPath = (tokInfo.Flags & (ulong)Pkcs11Defs.TokenFlag.CKF_PROTECTED_AUTHENTICATION_PATH) ==
-	                (ulong)Pkcs11Defs.TokenFlag.CKF_PROTECTED_AUTHENTICATION_PATH;
+	            generalInfo.HasProtectedAuthPath = (tokInfo.Flags & TokenInfo.CKF_PROTECTED_AUTHENTICATION_PATH) ==
+	                TokenInfo.CKF_PROTECTED_AUTHENTICATION_PATH;
 	            generalInfo.Name = tokInfo.Model;
 	            generalInfo.Serial = tokInfo.SerialNumber;
 	            generalInfo.Label = tokInfo.Label;
@@ -80,6 +80,20 @@ namespace cz.ralnoria.telvator.manager.card
 	                generalInfo.ATR = ((ISlotGetATR)slot).ATR;
 	            }
 	        }
+            catch
+            {
+            }
+
+            try
+            {
+                // On Unix this needs the card detection library and gives no CSP or KSP.
+                if (generalInfo.ATR != null)
+                {
+                    ISCardInfo sci = SCardInfoFactory.CreateWinSCardInfo(generalInfo.ATR);
+                    generalInfo.Csp = sci.CspName;
+                    generalInfo.Ksp = sci.KspName;
+                }
+            }
             catch
             {
             }

@@ -29,7 +29,27 @@ namespace cz.ralnoria.telvator.manager.card
         private CardMemoryInfo memory;
         public CardMemoryInfo Memory { get { return memory; } }
         private PINPUKInfo? pinPukInfo;
-        public PINPUKInfo? PinPukInfo { get { return pinPukInfo; } }
+        /// <summary>
+        /// Read from the slot when not cached (UpdatePinPuk drops the cache); null when the slot
+        /// cannot report it or the read fails.
+        /// </summary>
+        public PINPUKInfo? PinPukInfo
+        {
+            get
+            {
+                if (pinPukInfo == null && slot is ISlotGetPINPUKInfo)
+                {
+                    try
+                    {
+                        pinPukInfo = ((ISlotGetPINPUKInfo)slot).PINPUKInfo;
+                    }
+                    catch
+                    {
+                    }
+                }
+                return pinPukInfo;
+            }
+        }
         private bool canSetPuk;
         public bool CanSetPuk { get { return canSetPuk; } }
 
@@ -122,21 +142,21 @@ namespace cz.ralnoria.telvator.manager.card
         private void LoadPki()
         {
             ObjectFinder f = session.CreateFinder();
-            f.Class = ObjectClass.CKO_PUBLIC_KEY;
+            f.Class = ObjectClass.PUBLIC_KEY;
             Pkcs11Object[] objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
                 PublicKeyObject pubKey = (PublicKeyObject)o;
                 pkiObjects.Add(pubKey.Id, new CardPkiObject(this, pubKey));
             }
-            f.Class = ObjectClass.CKO_PRIVATE_KEY;
+            f.Class = ObjectClass.PRIVATE_KEY;
             objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
                 PrivateKeyObject prKey = (PrivateKeyObject)o;
                 AddPrivateKey(prKey);
             }
-            f.Class = ObjectClass.CKO_CERTIFICATE;
+            f.Class = ObjectClass.CERTIFICATE;
             objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
@@ -177,7 +197,7 @@ namespace cz.ralnoria.telvator.manager.card
         private void UpdatePkiAfterLogin()
         {
             ObjectFinder f = session.CreateFinder();
-            f.Class = ObjectClass.CKO_PRIVATE_KEY;
+            f.Class = ObjectClass.PRIVATE_KEY;
             Pkcs11Object[] objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
@@ -196,7 +216,7 @@ namespace cz.ralnoria.telvator.manager.card
             dataObjects.Clear();
 
             ObjectFinder f = session.CreateFinder();
-            f.Class = ObjectClass.CKO_DATA;
+            f.Class = ObjectClass.DATA;
             Pkcs11Object[] objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
@@ -307,7 +327,7 @@ namespace cz.ralnoria.telvator.manager.card
         private bool PrivateKeyExists(CKA_ID id)
         {
             ObjectFinder f = session.CreateFinder();
-            f.Class = ObjectClass.CKO_PRIVATE_KEY;
+            f.Class = ObjectClass.PRIVATE_KEY;
             f.Id = id;
             Pkcs11Object[] objects = f.Find();
             return objects.Length > 0;
