@@ -384,8 +384,20 @@ static U GetSlotInfo(U id, SLOTINFO *info)
 	END
 }
 
+/* The data-object memory: the data objects' sizes against the capacity the stand-in keeps. */
+static void data_memory(Reader *r, int *all, int *fre, int *used, int *header)
+{
+	CK_ULONG lens[1], sum;
+	int n = count_objects(r, CKO_DATA, CKA_VALUE, lens, 0, &sum);
+	*all = DATA_CAPACITY;
+	*used = (int)sum;
+	*header = DATA_HEADER + DATA_ENTRY * n;
+	*fre = *all - *used - *header > 0 ? *all - *used - *header : 0;
+}
+
 static U GetTokenInfo(U id, TOKENINFO *o)
 {
+	int all, fre, used, header;
 	CK_TOKEN_INFO t;
 	BEGIN;
 	CARD(id);
@@ -403,8 +415,8 @@ static U GetTokenInfo(U id, TOKENINFO *o)
 	o->maxSess = nar(t.ulMaxSessionCount); o->sess = nar(t.ulSessionCount);
 	o->maxRw = nar(t.ulMaxRwSessionCount); o->rw = nar(t.ulRwSessionCount);
 	o->maxPin = nar(t.ulMaxPinLen); o->minPin = nar(t.ulMinPinLen);
-	o->totPub = nar(t.ulTotalPublicMemory); o->freePub = nar(t.ulFreePublicMemory);
-	o->totPriv = nar(t.ulTotalPrivateMemory); o->freePriv = nar(t.ulFreePrivateMemory);
+	data_memory(r, &all, &fre, &used, &header);
+	o->totPub = o->totPriv = all; o->freePub = o->freePriv = fre;
 	o->hw = t.hardwareVersion; o->fw = t.firmwareVersion;
 	memcpy(o->utc, t.utcTime, 16);
 	END
@@ -672,14 +684,9 @@ static U GetOKeiInfo(U id, U *buf, U *size)
 
 static U GetDataInfo(U id, int *all, int *fre, int *used, int *header)
 {
-	CK_ULONG lens[1], sum;
 	BEGIN;
 	CARD(id);
-	int n = count_objects(r, CKO_DATA, CKA_VALUE, lens, 0, &sum);
-	*all = DATA_CAPACITY;
-	*used = (int)sum;
-	*header = DATA_HEADER + DATA_ENTRY * n;
-	*fre = *all - *used - *header > 0 ? *all - *used - *header : 0;
+	data_memory(r, all, fre, used, header);
 	END
 }
 

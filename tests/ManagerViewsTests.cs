@@ -134,12 +134,14 @@ namespace cz.ralnoria.telvator.tests
             Assert.Equal(StubCard.Puk.Length, info.PinPukInfo.Value.Puk.Real);
             Assert.Equal(((ISlotGetDataObjectInfo)slot).DataObjectMemory.Free, info.Memory.DataObjects.Value.Free);
 
-            // The same token through a slot without the vendor's calls: its memory figures are
-            // not reported, and it is not a card the manager recognises.
+            // The same token through a slot without the vendor's calls, as a token that reports no
+            // memory figures: it is not a card the manager recognises.
             Slot bare = new GenericPkcs11Slot(module, (uint)slot.Id, new P11.CK_SLOT_INFO { slotDescription = new byte[64] });
             using (Session s = bare.OpenSerialSession(true))
             {
                 CardInfoFull plain = new CardInfoFull(new CardGeneralInfo(), bare.GetTokenInfo(), bare, s);
+                Assert.True(FreeSpaceView.CanShowAnythingFor(plain));
+                plain.Memory.TotalPublicMemory = plain.Memory.FreePublicMemory = plain.Memory.TotalPrivateMemory = plain.Memory.FreePrivateMemory = -1;
                 Assert.False(FreeSpaceView.CanShowAnythingFor(plain));
                 Assert.False(PinPukView.CanShowAnythingFor(plain));
             }
