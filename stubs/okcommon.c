@@ -6,17 +6,13 @@
  * is missing.
  */
 #include <errno.h>
-#include <pwd.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <sys/stat.h>
-#include <unistd.h>
 
 __attribute__((visibility("default"))) int GetTelvaTorLogPath(char *buf, unsigned maxlen)
 {
 	const char *home = getenv("HOME");
-	struct passwd *pw;
-	if ((!home || !*home) && (pw = getpwuid(getuid()))) home = pw->pw_dir;
 	if (!buf || !home) return 0;
 	int n = snprintf(buf, maxlen, "%s/.telvator-log", home);
 	if (n < 0 || (unsigned)n >= maxlen) return 0;

@@ -94,7 +94,6 @@ static U next_h = 1;
 #define CARD(id) Reader *r = card(id); if (!r) FAIL(id >= 1 && id <= (U)nrd ? CKR_TOKEN_NOT_PRESENT : CKR_SLOT_ID_INVALID)
 #define SESS(h) Sess *s = sess(h); if (!s) FAIL(CKR_SESSION_HANDLE_INVALID); Reader *r = &rd[s->r]
 
-static U nar(CK_ULONG v) { return v == CK_UNAVAILABLE_INFORMATION ? 0xFFFFFFFF : (U)v; }
 static Reader *card(U id) { return id >= 1 && id <= (U)nrd && rd[id - 1].serial[0] ? &rd[id - 1] : NULL; }
 static Sess *sess(U h) { for (int i = 0; i < nss; i++) if (ss[i].h == h) return &ss[i]; return NULL; }
 static void pad(B *d, size_t n, const char *s) { size_t l = strlen(s); memset(d, ' ', n); memcpy(d, s, l < n ? l : n); }
@@ -329,7 +328,7 @@ static U Initialize(INITARGS *args)
 	scan(sig, sizeof sig);
 	cand[0] = 0;
 	CK_C_INITIALIZE_ARGS a = { .flags = CKF_OS_LOCKING_OK };
-	rv = nar(H->C_Initialize(&a));
+	rv = H->C_Initialize(&a);
 	if (rv == CKR_OK) {
 		inited = 1;
 		nrd = nss = 0;
@@ -351,8 +350,6 @@ static U Finalize(void *res)
 	nss = nrd = 0;
 	END
 }
-
-static U GetFunctionList(void **pp);
 
 static U GetSlotList(B present, U *list, U *count)
 {
@@ -401,35 +398,17 @@ static U GetTokenInfo(U id, TOKENINFO *o)
 	CK_TOKEN_INFO t;
 	BEGIN;
 	CARD(id);
-	if ((rv = nar(H->C_GetTokenInfo(r->hsm, &t))) != CKR_OK) goto out;
+	if ((rv = H->C_GetTokenInfo(r->hsm, &t)) != CKR_OK) goto out;
 	memcpy(o->label, t.label, 32); memcpy(o->manuf, t.manufacturerID, 32);
 	memcpy(o->model, t.model, 16); memcpy(o->serial, t.serialNumber, 16);
-	o->flags = nar(t.flags) & ~(CKF_USER_PIN_COUNT_LOW | CKF_USER_PIN_FINAL_TRY | CKF_USER_PIN_LOCKED |
-		CKF_SO_PIN_COUNT_LOW | CKF_SO_PIN_FINAL_TRY | CKF_SO_PIN_LOCKED);
-	if (r->pin_tries < PIN_TRIES) o->flags |= CKF_USER_PIN_COUNT_LOW;
-	if (r->pin_tries == 1) o->flags |= CKF_USER_PIN_FINAL_TRY;
-	if (r->pin_tries <= 0) o->flags |= CKF_USER_PIN_LOCKED;
-	if (r->puk_tries < PUK_TRIES) o->flags |= CKF_SO_PIN_COUNT_LOW;
-	if (r->puk_tries == 1) o->flags |= CKF_SO_PIN_FINAL_TRY;
-	if (r->puk_tries <= 0) o->flags |= CKF_SO_PIN_LOCKED;
-	o->maxSess = nar(t.ulMaxSessionCount); o->sess = nar(t.ulSessionCount);
-	o->maxRw = nar(t.ulMaxRwSessionCount); o->rw = nar(t.ulRwSessionCount);
-	o->maxPin = nar(t.ulMaxPinLen); o->minPin = nar(t.ulMinPinLen);
+	o->flags = t.flags;
+	o->maxSess = t.ulMaxSessionCount; o->sess = t.ulSessionCount;
+	o->maxRw = t.ulMaxRwSessionCount; o->rw = t.ulRwSessionCount;
+	o->maxPin = t.ulMaxPinLen; o->minPin = t.ulMinPinLen;
 	data_memory(r, &all, &fre, &used, &header);
 	o->totPub = o->totPriv = all; o->freePub = o->freePriv = fre;
 	o->hw = t.hardwareVersion; o->fw = t.firmwareVersion;
 	memcpy(o->utc, t.utcTime, 16);
-	END
-}
-
-static U InitPIN(U h, B *pin, U len)
-{
-	BEGIN;
-	SESS(h);
-	if ((rv = nar(H->C_InitPIN(s->hsm, pin, len))) == CKR_OK) {
-		r->pin_tries = PIN_TRIES; r->pin_len = len; r->pin_changed = 0;
-		save_state(r);
-	}
 	END
 }
 
@@ -441,7 +420,7 @@ static U SetPIN(U h, B *old, U oldLen, B *pin, U len)
 	SESS(h);
 	CK_USER_TYPE user = H->C_GetSessionInfo(s->hsm, &si) == CKR_OK && si.state == CKS_RW_SO_FUNCTIONS ? CKU_SO : CKU_USER;
 	if ((user == CKU_SO ? r->puk_tries : r->pin_tries) <= 0) FAIL(CKR_PIN_LOCKED);
-	rv = nar(H->C_SetPIN(s->hsm, old, oldLen, pin, len));
+	rv = H->C_SetPIN(s->hsm, old, oldLen, pin, len);
 	count_try(r, user, rv, len, 1);
 	END
 }
@@ -452,7 +431,7 @@ static U OpenSession(U id, U flags, void *app, void *notify, U *ph)
 	(void)app; (void)notify;
 	BEGIN;
 	CARD(id);
-	if ((rv = nar(H->C_OpenSession(r->hsm, flags, NULL, NULL, &h))) != CKR_OK) goto out;
+	if ((rv = H->C_OpenSession(r->hsm, flags, NULL, NULL, &h)) != CKR_OK) goto out;
 	ss = realloc(ss, (nss + 1) * sizeof *ss);
 	ss[nss] = (Sess){ next_h, h, (int)(r - rd) };
 	*ph = ss[nss++].h;
@@ -465,7 +444,7 @@ static U CloseSession(U h)
 	BEGIN;
 	SESS(h);
 	(void)r;
-	rv = nar(H->C_CloseSession(s->hsm));
+	rv = H->C_CloseSession(s->hsm);
 	*s = ss[--nss];
 	END
 }
@@ -474,9 +453,9 @@ static U Login(U h, U user, B *pin, U len)
 {
 	BEGIN;
 	SESS(h);
-	if (user <= CKU_USER && (user == CKU_SO ? r->puk_tries : r->pin_tries) <= 0) FAIL(CKR_PIN_LOCKED);
-	rv = nar(H->C_Login(s->hsm, user, pin, len));
-	if (user <= CKU_USER) count_try(r, user, rv, len, 0);
+	if ((user == CKU_SO ? r->puk_tries : r->pin_tries) <= 0) FAIL(CKR_PIN_LOCKED);
+	rv = H->C_Login(s->hsm, user, pin, len);
+	count_try(r, user, rv, len, 0);
 	END
 }
 
@@ -485,20 +464,14 @@ static U Logout(U h)
 	BEGIN;
 	SESS(h);
 	(void)r;
-	rv = nar(H->C_Logout(s->hsm));
+	rv = H->C_Logout(s->hsm);
 	END
 }
 
+/* The ULONG-valued attributes that the C# code writes or reads. */
 static int is_ulong(CK_ATTRIBUTE_TYPE t)
 {
-	switch (t) {
-	case CKA_CLASS: case CKA_CERTIFICATE_TYPE: case CKA_CERTIFICATE_CATEGORY: case CKA_JAVA_MIDP_SECURITY_DOMAIN:
-	case CKA_NAME_HASH_ALGORITHM: case CKA_KEY_TYPE: case CKA_MODULUS_BITS: case CKA_PRIME_BITS:
-	case CKA_SUB_PRIME_BITS: case CKA_VALUE_BITS: case CKA_VALUE_LEN: case CKA_KEY_GEN_MECHANISM:
-	case CKA_HW_FEATURE_TYPE:
-		return 1;
-	}
-	return 0;
+	return t == CKA_CLASS || t == CKA_CERTIFICATE_TYPE || t == CKA_KEY_TYPE || t == CKA_MODULUS_BITS;
 }
 
 /* A native copy of a template; ULONG values get 8-byte buffers at the end of the block. Values read
@@ -510,7 +483,7 @@ static CK_ATTRIBUTE *template(const ATTR *a, U n)
 	for (U i = 0; i < n; i++) {
 		t[i].type = a[i].type;
 		t[i].pValue = a[i].pValue;
-		t[i].ulValueLen = a[i].ulValueLen == 0xFFFFFFFF ? CK_UNAVAILABLE_INFORMATION : a[i].ulValueLen;
+		t[i].ulValueLen = a[i].ulValueLen;
 		if (is_ulong(a[i].type) && a[i].pValue) {
 			uint32_t x = 0;
 			if (a[i].ulValueLen >= 4) memcpy(&x, a[i].pValue, 4);
@@ -529,7 +502,7 @@ static void untemplate(ATTR *a, CK_ATTRIBUTE *t, U n)
 			uint32_t x = a[i].pValue ? (uint32_t)*(CK_ULONG *)t[i].pValue : 0;
 			if (a[i].pValue) memcpy(a[i].pValue, &x, 4);
 			a[i].ulValueLen = 4;
-		} else a[i].ulValueLen = nar(t[i].ulValueLen);
+		} else a[i].ulValueLen = t[i].ulValueLen;
 	}
 	free(t);
 }
@@ -541,7 +514,7 @@ static U CreateObject(U h, ATTR *a, U n, U *ph)
 	SESS(h);
 	(void)r;
 	CK_ATTRIBUTE *t = template(a, n);
-	rv = nar(H->C_CreateObject(s->hsm, t, n, &o));
+	rv = H->C_CreateObject(s->hsm, t, n, &o);
 	free(t);
 	*ph = (U)o;
 	END
@@ -552,7 +525,7 @@ static U DestroyObject(U h, U o)
 	BEGIN;
 	SESS(h);
 	(void)r;
-	rv = nar(H->C_DestroyObject(s->hsm, o));
+	rv = H->C_DestroyObject(s->hsm, o);
 	END
 }
 
@@ -562,7 +535,7 @@ static U GetAttributeValue(U h, U o, ATTR *a, U n)
 	SESS(h);
 	(void)r;
 	CK_ATTRIBUTE *t = template(a, n);
-	rv = nar(H->C_GetAttributeValue(s->hsm, o, t, n));
+	rv = H->C_GetAttributeValue(s->hsm, o, t, n);
 	untemplate(a, t, n);
 	END
 }
@@ -573,7 +546,7 @@ static U SetAttributeValue(U h, U o, ATTR *a, U n)
 	SESS(h);
 	(void)r;
 	CK_ATTRIBUTE *t = template(a, n);
-	rv = nar(H->C_SetAttributeValue(s->hsm, o, t, n));
+	rv = H->C_SetAttributeValue(s->hsm, o, t, n);
 	free(t);
 	END
 }
@@ -584,7 +557,7 @@ static U FindObjectsInit(U h, ATTR *a, U n)
 	SESS(h);
 	(void)r;
 	CK_ATTRIBUTE *t = template(a, n);
-	rv = nar(H->C_FindObjectsInit(s->hsm, t, n));
+	rv = H->C_FindObjectsInit(s->hsm, t, n);
 	free(t);
 	END
 }
@@ -596,7 +569,7 @@ static U FindObjects(U h, U *ph, U max, U *count)
 	BEGIN;
 	SESS(h);
 	(void)r;
-	rv = nar(H->C_FindObjects(s->hsm, o, max < 64 ? max : 64, &c));
+	rv = H->C_FindObjects(s->hsm, o, max < 64 ? max : 64, &c);
 	for (CK_ULONG i = 0; i < c; i++) ph[i] = (U)o[i];
 	*count = (U)c;
 	END
@@ -607,7 +580,7 @@ static U FindObjectsFinal(U h)
 	BEGIN;
 	SESS(h);
 	(void)r;
-	rv = nar(H->C_FindObjectsFinal(s->hsm));
+	rv = H->C_FindObjectsFinal(s->hsm);
 	END
 }
 
@@ -643,7 +616,7 @@ static U GetP15TokenInfo(U id, P15INFO *o)
 	char s[33];
 	BEGIN;
 	CARD(id);
-	if ((rv = nar(H->C_GetTokenInfo(r->hsm, &t))) != CKR_OK) goto out;
+	if ((rv = H->C_GetTokenInfo(r->hsm, &t)) != CKR_OK) goto out;
 	trim(s, t.label, 32); pad(o->holder, 64, s);
 	trim(s, t.manufacturerID, 32); pad(o->issuer, 64, s);
 	END
@@ -655,10 +628,10 @@ static U UnblockPIN(U h, B *puk, U pukLen, B *pin, U len)
 	BEGIN;
 	SESS(h);
 	if (r->puk_tries <= 0) FAIL(CKR_PIN_LOCKED);
-	rv = nar(H->C_Login(s->hsm, CKU_SO, puk, pukLen));
+	rv = H->C_Login(s->hsm, CKU_SO, puk, pukLen);
 	count_try(r, CKU_SO, rv, pukLen, 0);
 	if (rv != CKR_OK) goto out;
-	if ((rv = nar(H->C_InitPIN(s->hsm, pin, len))) == CKR_OK) {
+	if ((rv = H->C_InitPIN(s->hsm, pin, len)) == CKR_OK) {
 		r->pin_tries = PIN_TRIES; r->pin_len = len; r->pin_changed = 0;
 		save_state(r);
 	}
@@ -690,15 +663,21 @@ static U GetDataInfo(U id, int *all, int *fre, int *used, int *header)
 	END
 }
 
+/* The two-step answer of the vendor calls: the length always, the bytes when buf is big enough. */
+static U give(B *buf, U *len, const B *v, U n)
+{
+	U rv = buf && *len < n ? CKR_BUFFER_TOO_SMALL : CKR_OK;
+	if (buf && rv == CKR_OK) memcpy(buf, v, n);
+	*len = n;
+	return rv;
+}
+
 static U GetATR(U id, B *buf, U *len)
 {
 	B a[32];
 	BEGIN;
 	CARD(id);
-	U n = atr(r, a);
-	if (buf && *len < n) rv = CKR_BUFFER_TOO_SMALL;
-	else if (buf) memcpy(buf, a, n);
-	*len = n;
+	rv = give(buf, len, a, atr(r, a));
 	END
 }
 
@@ -708,7 +687,7 @@ static U GetPinPuk(U id, int *pinMax, int *pinMin, int *pinReal, B *pinChanged, 
 	CK_TOKEN_INFO t;
 	BEGIN;
 	CARD(id);
-	if ((rv = nar(H->C_GetTokenInfo(r->hsm, &t))) != CKR_OK) goto out;
+	if ((rv = H->C_GetTokenInfo(r->hsm, &t)) != CKR_OK) goto out;
 	*pinMax = *pukMax = (int)t.ulMaxPinLen;
 	*pinMin = *pukMin = (int)t.ulMinPinLen;
 	*pinReal = r->pin_len; *pukReal = r->puk_len;
@@ -726,15 +705,6 @@ static U CanSetPUK(U id, B *can)
 	END
 }
 
-static U IsJavaCardFamily(U id, B *a, U len, B *family)
-{
-	BEGIN;
-	CARD(id);
-	(void)r;
-	*family = a && len >= sizeof ATR_PREFIX - 1 && a[0] == 0x3B && !memcmp(a + 2, ATR_PREFIX + 2, sizeof ATR_PREFIX - 3);
-	END
-}
-
 static U GetAppletVersion(U id, int *major, int *minor, int *build)
 {
 	BEGIN;
@@ -749,9 +719,7 @@ static U GetDefaultCert(U h, B *id, U *len)
 	BEGIN;
 	SESS(h);
 	(void)s;
-	if (id && *len < (U)r->def_len) rv = CKR_BUFFER_TOO_SMALL;
-	else if (id) memcpy(id, r->def, r->def_len);
-	*len = r->def_len;
+	rv = give(id, len, r->def, r->def_len);
 	END
 }
 
@@ -772,35 +740,30 @@ static U GetCardId(U id, B *buf, U *len)
 	B c[8];
 	BEGIN;
 	CARD(id);
-	U n = card_id(r, c);
-	if (buf && *len < n) rv = CKR_BUFFER_TOO_SMALL;
-	else if (buf) memcpy(buf, c, n);
-	*len = n;
+	rv = give(buf, len, c, card_id(r, c));
 	END
 }
 
 /* ---- the tables ---- */
 
 static FLIST functions = { { 2, 20 }, {
-	[0] = Initialize, [1] = Finalize, [3] = GetFunctionList, [4] = GetSlotList, [5] = GetSlotInfo,
-	[6] = GetTokenInfo, [10] = InitPIN, [11] = SetPIN, [12] = OpenSession, [13] = CloseSession,
+	[0] = Initialize, [1] = Finalize, [4] = GetSlotList, [5] = GetSlotInfo,
+	[6] = GetTokenInfo, [11] = SetPIN, [12] = OpenSession, [13] = CloseSession,
 	[18] = Login, [19] = Logout, [20] = CreateObject, [22] = DestroyObject, [24] = GetAttributeValue,
 	[25] = SetAttributeValue, [26] = FindObjectsInit, [27] = FindObjects, [28] = FindObjectsFinal,
 	[67] = WaitForSlotEvent } };
 
 static void *private_functions[19] = {
 	[0] = GetP15TokenInfo, [2] = UnblockPIN, [3] = GetOKeiInfo, [4] = GetDataInfo, [5] = GetATR,
-	[7] = GetPinPuk, [9] = CanSetPUK, [11] = IsJavaCardFamily, [12] = GetAppletVersion,
+	[7] = GetPinPuk, [9] = CanSetPUK, [12] = GetAppletVersion,
 	[13] = GetDefaultCert, [14] = SetDefaultCert, [15] = GetCardId };
 
-static U GetFunctionList(void **pp)
+EXPORT U C_GetFunctionList(void **pp)
 {
 	if (!pp) return CKR_ARGUMENTS_BAD;
 	*pp = &functions;
 	return CKR_OK;
 }
-
-EXPORT U C_GetFunctionList(void **pp) { return GetFunctionList(pp); }
 
 EXPORT U C_GetPrivateFunctionList(void **pp)
 {

@@ -94,7 +94,6 @@ namespace cz.ralnoria.telvator.tests
             using (Session s = slot.OpenSerialSession(true))
             {
                 DataObjectMemoryInfo before = ((ISlotGetDataObjectInfo)slot).DataObjectMemory;
-                DataObject.Create(s, "stub-test", new byte[1000], "memory", false).Delete();
                 DataObject d = DataObject.Create(s, "stub-test", new byte[1000], "memory", false);
                 DataObjectMemoryInfo after = ((ISlotGetDataObjectInfo)slot).DataObjectMemory;
                 d.Delete();
