@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using cz.ralnoria.telvator.utils.card;
 using cz.ralnoria.telvator.utils.gui;
@@ -33,6 +31,41 @@ namespace cz.ralnoria.telvator.tests
             Assert.Equal(new[] { "1024 bits", "2048 bits" }, Sorted(InfoTableSorterValueKind.NumberRightAlign, "2048 bits", "1024 bits"));
             string early = new DateTime(2019, 12, 31).ToShortDateString(), late = new DateTime(2020, 2, 1).ToShortDateString();
             Assert.Equal(new[] { early, late }, Sorted(InfoTableSorterValueKind.Date, late, early));
+        }
+    }
+
+    public class InfoTableKeyTests
+    {
+        private class Table : InfoTable
+        {
+            public void Press(Keys keys) { OnKeyUp(new KeyEventArgs(keys)); }
+        }
+
+        [Fact]
+        public void CtrlCCopiesTheRowAndAppsKeyOpensTheMenuOfTheSelectedItem()
+        {
+            using (Form form = new Form())
+            using (ContextMenuStrip menu = new ContextMenuStrip())
+            {
+                Table table = new Table { CopyWholeRow = true, CtxMenu = menu };
+                table.Columns.AddRange(new[] { new InfoTableColumn("Name"), new InfoTableColumn("Value") });
+                form.Controls.Add(table);
+                table.AddPropAlways("Label", "My card");
+                table.AddPropAlways("Serial", "1234");
+                table.Items[1].Selected = true;
+
+                table.Press(Keys.Control | Keys.C);
+                Assert.Equal("Serial 1234", Clipboard.GetText());
+
+                InfoTableItem prepared = null;
+                table.PrepareContextMenu = delegate(ContextMenuStrip m, InfoTableItem item, out object forMenu) { prepared = item; forMenu = item.Text; return true; };
+                form.Show();
+                table.Press(Keys.Apps);
+                Assert.Same(table.Items[1], prepared);
+                Assert.True(menu.Visible);
+                Assert.Equal("Serial", table.GetObjectForMenu<string>());
+                menu.Close();
+            }
         }
     }
 
