@@ -5,11 +5,13 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
 using cz.ralnoria.telvator.manager.card;
 using cz.ralnoria.telvator.manager.dialogs;
 using cz.ralnoria.telvator.pkcs11;
 using cz.ralnoria.telvator.pkcs11.configuration;
 using cz.ralnoria.telvator.utils.card;
+using cz.ralnoria.telvator.utils.gui;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
@@ -214,10 +216,16 @@ namespace cz.ralnoria.telvator.tests
 			AsymmetricCipherKeyPair key = NewKey();
 			BcCertificate cert = NewCert(key, "Exported");
 			CardPkiObject o = ImportPfx(key, cert);
-			// CardPkiObject.ExportCertificate hands X509Cert.RawData to CertExportDialog, which
+			// CardPkiObject.ExportCertificate hands X509Cert.RawData to CertExportDialog, whose OK
 			// writes it to the chosen file.
 			string file = Path.Combine(dir, "exported.cer");
-			File.WriteAllBytes(file, o.X509Cert.RawData);
+			using (CertExportDialog dlg = new CertExportDialog { BinaryData = o.X509Cert.RawData })
+			{
+				dlg.Controls.OfType<SaveFileTextBox>().Single().Text = file;
+				dlg.Show();
+				dlg.Controls.OfType<Button>().Single(b => b.Name == "bOK").PerformClick();
+				Assert.Equal(DialogResult.OK, dlg.DialogResult);
+			}
 			Assert.Equal(cert.GetEncoded(), new X509Certificate2(file).RawData);
 		}
 

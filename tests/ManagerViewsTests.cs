@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using cz.ralnoria.telvator.manager;
@@ -170,8 +169,6 @@ namespace cz.ralnoria.telvator.tests
         [Fact]
         public void ReaderMenuKeepsOneRowPerSlotAcrossCardEvents()
         {
-            // Forms need an X display; the dialog tests start one where there is none.
-            RuntimeHelpers.RunClassConstructor(typeof(UtilsDialogTests).TypeHandle);
             using (ManagerMain main = new ManagerMain())
             {
                 main.Show();

@@ -15,11 +15,6 @@ namespace cz.ralnoria.telvator.manager
     /// </summary>
     public class GeneralInfoView : InfoView
     {
-        /// <summary>
-        /// Kept apart from InfoView.info, which holds only a fully read card.
-        /// </summary>
-        private CardInfo cardInfo;
-
         private Label label1;
         private Label lblError;
         private InfoTable props;
@@ -36,7 +31,6 @@ namespace cz.ralnoria.telvator.manager
         /// </summary>
         public void ShowInfo(CardInfo info)
         {
-            this.cardInfo = info;
             this.info = info as CardInfoFull;
             CardGeneralInfo gi = info.GeneralInfo;
 

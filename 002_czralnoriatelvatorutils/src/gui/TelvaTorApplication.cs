@@ -194,6 +194,12 @@ namespace cz.ralnoria.telvator.utils.gui
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+            // Mono catches the exceptions of UI event handlers itself and gives them only to
+            // ThreadException; without it the application closes with no log and no message.
+            Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e)
+            {
+                CurrentDomain_UnhandledException(sender, new UnhandledExceptionEventArgs(e.Exception, false));
+            };
 
             SetCurrentDirectory();
             SetLanguage();

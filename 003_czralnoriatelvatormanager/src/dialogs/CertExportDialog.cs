@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -44,18 +43,10 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			bOK.Enabled = txtPath.Text.Trim().Length > 0;
 		}
 
-		private IContainer components;
 		private System.Windows.Forms.Label lblFile;
 		private SaveFileTextBox txtPath;
 		private Button bOK;
 		private Button bCancel;
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
 
 		#region Windows Form Designer generated code
 
@@ -84,46 +75,13 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.txtPath.TabIndex = 0;
 			this.txtPath.TextChanged += new EventHandler(this.txtPath_TextChanged);
 			// 
-			// bOK
-			// 
-			this.bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bOK.Enabled = false;
-			this.bOK.Location = new Point(244, 50);
-			this.bOK.Name = "bOK";
-			this.bOK.Size = new Size(75, 23);
-			this.bOK.TabIndex = 1;
-			this.bOK.Text = "OK";
-			this.bOK.UseVisualStyleBackColor = true;
-			this.bOK.Click += new EventHandler(this.bOK_Click);
-			// 
-			// bCancel
-			// 
-			this.bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bCancel.DialogResult = DialogResult.Cancel;
-			this.bCancel.Location = new Point(325, 50);
-			this.bCancel.Name = "bCancel";
-			this.bCancel.Size = new Size(75, 23);
-			this.bCancel.TabIndex = 2;
-			this.bCancel.Text = "Cancel";
-			this.bCancel.UseVisualStyleBackColor = true;
-			// 
 			// CertExportDialog
 			// 
-			this.AcceptButton = this.bOK;
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = this.bCancel;
-			this.ClientSize = new Size(412, 85);
+			this.bOK.Enabled = false;
+			this.bOK.Click += new EventHandler(this.bOK_Click);
 			this.Controls.Add(this.lblFile);
 			this.Controls.Add(this.txtPath);
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "CertExportDialog";
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Export certificate";
+			DialogLayout.Finish(this, "Export certificate", new Size(412, 85), this.bOK, this.bCancel);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
@@ -49,20 +48,12 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			}
 		}
 
-		private IContainer components;
 		private System.Windows.Forms.Label lblSubject;
 		private TextBox txtSubject;
 		private System.Windows.Forms.Label lblFriendlyName;
 		private TextBox txtFriendlyName;
 		private Button bOK;
 		private Button bCancel;
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
 
 		#region Windows Form Designer generated code
 
@@ -107,47 +98,14 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.txtFriendlyName.Size = new Size(300, 20);
 			this.txtFriendlyName.TabIndex = 0;
 			// 
-			// bOK
-			// 
-			this.bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bOK.Location = new Point(244, 82);
-			this.bOK.Name = "bOK";
-			this.bOK.Size = new Size(75, 23);
-			this.bOK.TabIndex = 1;
-			this.bOK.Text = "OK";
-			this.bOK.UseVisualStyleBackColor = true;
-			this.bOK.Click += new EventHandler(this.bOK_Click);
-			// 
-			// bCancel
-			// 
-			this.bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bCancel.DialogResult = DialogResult.Cancel;
-			this.bCancel.Location = new Point(325, 82);
-			this.bCancel.Name = "bCancel";
-			this.bCancel.Size = new Size(75, 23);
-			this.bCancel.TabIndex = 2;
-			this.bCancel.Text = "Cancel";
-			this.bCancel.UseVisualStyleBackColor = true;
-			// 
 			// CertRegDlg
 			// 
-			this.AcceptButton = this.bOK;
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = this.bCancel;
-			this.ClientSize = new Size(412, 117);
+			this.bOK.Click += new EventHandler(this.bOK_Click);
 			this.Controls.Add(this.lblSubject);
 			this.Controls.Add(this.txtSubject);
 			this.Controls.Add(this.lblFriendlyName);
 			this.Controls.Add(this.txtFriendlyName);
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "CertRegDlg";
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Register certificate";
+			DialogLayout.Finish(this, "Register certificate", new Size(412, 117), this.bOK, this.bCancel);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

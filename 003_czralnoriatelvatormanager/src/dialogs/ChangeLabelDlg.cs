@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -27,18 +26,10 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			InitializeComponent();
 		}
 
-		private IContainer components;
 		private System.Windows.Forms.Label lblLabel;
 		private TextBox txtLabel;
 		private Button bOK;
 		private Button bCancel;
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
 
 		#region Windows Form Designer generated code
 
@@ -65,45 +56,12 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.txtLabel.Size = new Size(290, 20);
 			this.txtLabel.TabIndex = 0;
 			// 
-			// bOK
-			// 
-			this.bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bOK.DialogResult = DialogResult.OK;
-			this.bOK.Location = new Point(204, 48);
-			this.bOK.Name = "bOK";
-			this.bOK.Size = new Size(75, 23);
-			this.bOK.TabIndex = 1;
-			this.bOK.Text = "OK";
-			this.bOK.UseVisualStyleBackColor = true;
-			// 
-			// bCancel
-			// 
-			this.bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bCancel.DialogResult = DialogResult.Cancel;
-			this.bCancel.Location = new Point(285, 48);
-			this.bCancel.Name = "bCancel";
-			this.bCancel.Size = new Size(75, 23);
-			this.bCancel.TabIndex = 2;
-			this.bCancel.Text = "Cancel";
-			this.bCancel.UseVisualStyleBackColor = true;
-			// 
 			// ChangeLabelDlg
 			// 
-			this.AcceptButton = this.bOK;
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = this.bCancel;
-			this.ClientSize = new Size(372, 83);
+			this.bOK.DialogResult = DialogResult.OK;
 			this.Controls.Add(this.lblLabel);
 			this.Controls.Add(this.txtLabel);
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "ChangeLabelDlg";
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Change label";
+			DialogLayout.Finish(this, "Change label", new Size(372, 83), this.bOK, this.bCancel);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

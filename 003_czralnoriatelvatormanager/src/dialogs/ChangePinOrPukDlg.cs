@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using cz.ralnoria.telvator.manager.Properties;
@@ -58,7 +57,6 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			bOK.Enabled = txtOriginal.Text.Length > 0 && txtNew.Text.Length > 0 && txtNew.Text == txtNewVerif.Text;
 		}
 
-		private IContainer components;
 		private System.Windows.Forms.Label lblText;
 		private System.Windows.Forms.Label lblOriginal;
 		private System.Windows.Forms.Label lblNew;
@@ -68,13 +66,6 @@ namespace cz.ralnoria.telvator.manager.dialogs
 		private TextBox txtNewVerif;
 		private Button bOK;
 		private Button bCancel;
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
 
 		#region Windows Form Designer generated code
 
@@ -120,35 +111,10 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.lblText.Name = "lblText";
 			this.lblText.Size = new Size(348, 40);
 			// 
-			// bOK
+			// ChangePinOrPukDlg (SetLabels gives the title)
 			// 
-			this.bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.bOK.DialogResult = DialogResult.OK;
 			this.bOK.Enabled = false;
-			this.bOK.Location = new Point(204, 158);
-			this.bOK.Name = "bOK";
-			this.bOK.Size = new Size(75, 23);
-			this.bOK.TabIndex = 3;
-			this.bOK.Text = "OK";
-			this.bOK.UseVisualStyleBackColor = true;
-			// 
-			// bCancel
-			// 
-			this.bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bCancel.DialogResult = DialogResult.Cancel;
-			this.bCancel.Location = new Point(285, 158);
-			this.bCancel.Name = "bCancel";
-			this.bCancel.Size = new Size(75, 23);
-			this.bCancel.TabIndex = 4;
-			this.bCancel.Text = "Cancel";
-			this.bCancel.UseVisualStyleBackColor = true;
-			// 
-			// ChangePinOrPukDlg
-			// 
-			this.AcceptButton = this.bOK;
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = this.bCancel;
-			this.ClientSize = new Size(372, 193);
 			this.Controls.Add(this.lblText);
 			this.Controls.Add(this.lblOriginal);
 			this.Controls.Add(this.txtOriginal);
@@ -156,14 +122,7 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.Controls.Add(this.txtNew);
 			this.Controls.Add(this.lblNewVerif);
 			this.Controls.Add(this.txtNewVerif);
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "ChangePinOrPukDlg";
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
+			DialogLayout.Finish(this, "", new Size(372, 193), this.bOK, this.bCancel);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using cz.ralnoria.telvator.manager.card;
 using cz.ralnoria.telvator.manager.dialogs.wizardpages;
 using cz.ralnoria.telvator.utils.gui;
@@ -31,8 +30,6 @@ namespace cz.ralnoria.telvator.manager.dialogs
 		public bool IsPrivate;
 		public int ReservedSize = -1;
 
-		private IContainer components = null;
-
 		private ImportDOPage1 page1 = new ImportDOPage1();
 		private ImportDOPage2 page2 = new ImportDOPage2();
 
@@ -47,13 +44,6 @@ namespace cz.ralnoria.telvator.manager.dialogs
 		{
 			get { return page1.FilePath; }
 			set { page1.FilePath = value; }
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -25,7 +24,6 @@ namespace cz.ralnoria.telvator.manager.dialogs
 
 		public string FilePath
 		{
-			get { return txtPath.Text; }
 			set { txtPath.Text = value; }
 		}
 
@@ -136,20 +134,12 @@ namespace cz.ralnoria.telvator.manager.dialogs
 				txtPass.Focus();
 		}
 
-		private IContainer components;
 		private System.Windows.Forms.Label lblFile;
 		private OpenFileTextBox txtPath;
 		private System.Windows.Forms.Label lblPass;
 		private TextBox txtPass;
 		private Button bOK;
 		private Button bCancel;
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
 
 		#region Windows Form Designer generated code
 
@@ -196,48 +186,15 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.txtPass.TabIndex = 1;
 			this.txtPass.UseSystemPasswordChar = true;
 			// 
-			// bOK
-			// 
-			this.bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bOK.Enabled = false;
-			this.bOK.Location = new Point(244, 82);
-			this.bOK.Name = "bOK";
-			this.bOK.Size = new Size(75, 23);
-			this.bOK.TabIndex = 2;
-			this.bOK.Text = "OK";
-			this.bOK.UseVisualStyleBackColor = true;
-			this.bOK.Click += new EventHandler(this.bOK_Click);
-			// 
-			// bCancel
-			// 
-			this.bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			this.bCancel.DialogResult = DialogResult.Cancel;
-			this.bCancel.Location = new Point(325, 82);
-			this.bCancel.Name = "bCancel";
-			this.bCancel.Size = new Size(75, 23);
-			this.bCancel.TabIndex = 3;
-			this.bCancel.Text = "Cancel";
-			this.bCancel.UseVisualStyleBackColor = true;
-			// 
 			// ImportP12Dlg
 			// 
-			this.AcceptButton = this.bOK;
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = this.bCancel;
-			this.ClientSize = new Size(412, 117);
+			this.bOK.Enabled = false;
+			this.bOK.Click += new EventHandler(this.bOK_Click);
 			this.Controls.Add(this.lblFile);
 			this.Controls.Add(this.txtPath);
 			this.Controls.Add(this.lblPass);
 			this.Controls.Add(this.txtPass);
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "ImportP12Dlg";
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "Import PKCS#12";
+			DialogLayout.Finish(this, "Import PKCS#12", new Size(412, 117), this.bOK, this.bCancel);
 			this.Shown += new EventHandler(this.ImportP12Dlg_Shown);
 			this.ResumeLayout(false);
 			this.PerformLayout();

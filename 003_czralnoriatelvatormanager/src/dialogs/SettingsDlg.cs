@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using cz.ralnoria.telvator.pkcs11.configuration;
@@ -123,7 +122,6 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			}
 		}
 
-		private IContainer components;
 		private ListView lstModules;
 		private ColumnHeader colName;
 		private ColumnHeader colDriver;
@@ -135,26 +133,18 @@ namespace cz.ralnoria.telvator.manager.dialogs
 		private Button bOK;
 		private Button bCancel;
 
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
-
 		#region Windows Form Designer generated code
 
-		private Button CreateButton(string name, string text, int left, int top, int tabIndex, EventHandler click)
+		private Button CreateButton(string name, string text, int top, int tabIndex, EventHandler click)
 		{
 			Button b = new Button();
-			b.Location = new Point(left, top);
+			b.Location = new Point(380, top);
 			b.Name = name;
 			b.Size = new Size(100, 23);
 			b.TabIndex = tabIndex;
 			b.Text = text;
 			b.UseVisualStyleBackColor = true;
-			if (click != null)
-				b.Click += click;
+			b.Click += click;
 			return b;
 		}
 
@@ -164,12 +154,12 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.colName = new ColumnHeader();
 			this.colDriver = new ColumnHeader();
 			this.colDefault = new ColumnHeader();
-			this.bAdd = CreateButton("bAdd", "Add...", 380, 12, 1, new EventHandler(this.bAdd_Click));
-			this.bEdit = CreateButton("bEdit", "Edit...", 380, 41, 2, new EventHandler(this.bEdit_Click));
-			this.bDelete = CreateButton("bDelete", "Delete", 380, 70, 3, new EventHandler(this.bDelete_Click));
-			this.bDefault = CreateButton("bDefault", "Set as default", 380, 99, 4, new EventHandler(this.bDefault_Click));
-			this.bOK = CreateButton("bOK", "OK", 274, 226, 5, new EventHandler(this.bOK_Click));
-			this.bCancel = CreateButton("bCancel", "Cancel", 380, 226, 6, null);
+			this.bAdd = CreateButton("bAdd", "Add...", 12, 1, new EventHandler(this.bAdd_Click));
+			this.bEdit = CreateButton("bEdit", "Edit...", 41, 2, new EventHandler(this.bEdit_Click));
+			this.bDelete = CreateButton("bDelete", "Delete", 70, 3, new EventHandler(this.bDelete_Click));
+			this.bDefault = CreateButton("bDefault", "Set as default", 99, 4, new EventHandler(this.bDefault_Click));
+			this.bOK = new Button();
+			this.bCancel = new Button();
 			this.SuspendLayout();
 			// 
 			// lstModules
@@ -191,29 +181,17 @@ namespace cz.ralnoria.telvator.manager.dialogs
 			this.colDriver.Width = 90;
 			this.colDefault.Text = "Default";
 			this.colDefault.Width = 90;
-			this.bOK.DialogResult = DialogResult.OK;
-			this.bCancel.DialogResult = DialogResult.Cancel;
 			// 
 			// SettingsDlg
 			// 
-			this.AcceptButton = this.bOK;
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = this.bCancel;
-			this.ClientSize = new Size(492, 261);
+			this.bOK.DialogResult = DialogResult.OK;
+			this.bOK.Click += new EventHandler(this.bOK_Click);
 			this.Controls.Add(this.lstModules);
 			this.Controls.Add(this.bAdd);
 			this.Controls.Add(this.bEdit);
 			this.Controls.Add(this.bDelete);
 			this.Controls.Add(this.bDefault);
-			this.Controls.Add(this.bOK);
-			this.Controls.Add(this.bCancel);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "SettingsDlg";
-			this.ShowInTaskbar = false;
-			this.StartPosition = FormStartPosition.CenterParent;
-			this.Text = "PKCS#11 modules";
+			DialogLayout.Finish(this, "PKCS#11 modules", new Size(492, 261), this.bOK, this.bCancel);
 			this.ResumeLayout(false);
 		}
 

@@ -95,16 +95,8 @@ namespace cz.ralnoria.telvator.manager.dialogs.wizardpages
 			dlg.ReservedSize = dlg.CanSetFileSize ? reservedSize : -1;
 		}
 
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing && (components != null))
-				components.Dispose();
-			base.Dispose(disposing);
-		}
-
 		#region Component Designer generated code
 
-		private IContainer components;
 		private System.Windows.Forms.Label lblAppId;
 		private TextBox txtAppId;
 		private System.Windows.Forms.Label lblLabel;
