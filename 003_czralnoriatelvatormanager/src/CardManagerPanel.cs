@@ -135,6 +135,12 @@ namespace cz.ralnoria.telvator.manager
                         {
                             ManagerUtil.FindParent<ManagerMain>(this).statusBar.HideSlotMessage(slot.Id);
                             readerMenu.CardAvailable(slot, GetMenuItemsToShow(loadedCardInfo as CardInfoFull));
+                            // A card that failed to read keeps its General page, which shows the error.
+                            Pkcs11Exception pe = loadedCardInfo.ErrorWhenReadingCard as Pkcs11Exception;
+                            if (pe != null && pe.ErrorCode == Pkcs11Exception.TOKEN_NOT_RECOGNIZED)
+                                readerMenu.CardUnknown(slot);
+                            else if (loadedCardInfo.ErrorWhenReadingCard != null)
+                                readerMenu.CardError(slot);
                         }
                         break;
                     }

@@ -260,6 +260,11 @@ namespace cz.ralnoria.telvator.manager {
       if(n != null) n.State = ReaderNodeState.CARD_ERROR;
     }
 
+    public void CardUnknown(Slot s){
+      ReaderNode n = FindNodeForSlot(s);
+      if(n != null) n.State = ReaderNodeState.CARD_UNKOWN;
+    }
+
   }
 
 } //namespace
