@@ -17,8 +17,10 @@
  * The vendor functions answer from the token: card id and ATR from its serial, PIN and PUK lengths
  * from the token info, the card's own tries-left counts (SoftHSM itself never blocks a PIN), data
  * memory from the data objects' sizes against the card's capacity, key slots from the private keys,
- * holder and issuer from the token's label and manufacturer. The PUK is the token's SO PIN. Counts and
- * the default certificate are kept per card in telvator-stub.state in the token's folder.
+ * holder and issuer from the token's label and manufacturer. The PUK is the token's SO PIN. Counts, the
+ * default certificate and the key slots are kept per card in telvator-stub.state in the token's folder:
+ * SoftHSM shows private keys only to a logged-in card, so while the card is not logged in the key slots
+ * are those it last counted while it was.
  */
 #define _GNU_SOURCE
 #include <dirent.h>
@@ -74,6 +76,8 @@ typedef struct {
 	char dir[1300];        /* token folder of the card */
 	int pin_tries, puk_tries, pin_len, puk_len, pin_changed, puk_changed, def_len;
 	B def[128];            /* CKA_ID of the default certificate */
+	int keys;
+	U key_bits[64];        /* the private keys' sizes, as last counted while the card was logged in */
 } Reader;
 typedef struct { U h; CK_SESSION_HANDLE hsm; int r; } Sess;
 
@@ -104,7 +108,7 @@ static void trim(char *d, const B *s, size_t n) { memcpy(d, s, n); d[n] = 0; whi
 static void load_state(Reader *r)
 {
 	r->pin_tries = PIN_TRIES; r->puk_tries = PUK_TRIES;
-	r->pin_len = r->puk_len = r->pin_changed = r->puk_changed = r->def_len = 0;
+	r->pin_len = r->puk_len = r->pin_changed = r->puk_changed = r->def_len = r->keys = 0;
 	char p[1400], line[400], k[32], v[300];
 	snprintf(p, sizeof p, "%s/" STATE_FILE, r->dir);
 	FILE *f = r->dir[0] ? fopen(p, "r") : NULL;
@@ -117,6 +121,11 @@ static void load_state(Reader *r)
 		for (size_t i = 0; i < sizeof keys / sizeof *keys; i++) if (!strcmp(k, keys[i].k)) *keys[i].v = atoi(v);
 		if (!strcmp(k, "default_cert"))
 			for (r->def_len = 0; r->def_len < (int)sizeof r->def && sscanf(v + 2 * r->def_len, "%2hhx", &r->def[r->def_len]) == 1; r->def_len++);
+		if (!strcmp(k, "key_bits"))
+			for (char *b = v; r->keys < 64; b++) {
+				r->key_bits[r->keys++] = strtoul(b, &b, 10);
+				if (*b != ',') break;
+			}
 	}
 	fclose(f);
 }
@@ -130,6 +139,8 @@ static void save_state(Reader *r)
 	fprintf(f, "pin_tries=%d\npuk_tries=%d\npin_len=%d\npuk_len=%d\npin_changed=%d\npuk_changed=%d\ndefault_cert=",
 		r->pin_tries, r->puk_tries, r->pin_len, r->puk_len, r->pin_changed, r->puk_changed);
 	for (int i = 0; i < r->def_len; i++) fprintf(f, "%02X", r->def[i]);
+	fprintf(f, "\nkey_bits=");
+	for (int i = 0; i < r->keys; i++) fprintf(f, i ? ",%u" : "%u", r->key_bits[i]);
 	fprintf(f, "\n");
 	fclose(f);
 }
@@ -168,8 +179,9 @@ static U atr(Reader *r, B *a)
 }
 
 /* Opens a session of the stand-in's own on the card and counts the objects of class cls that the
- * card shows now, summing the lengths of attribute len_of; lens gets the first max lengths. */
-static int count_objects(Reader *r, CK_OBJECT_CLASS cls, CK_ATTRIBUTE_TYPE len_of, CK_ULONG *lens, int max, CK_ULONG *sum)
+ * card shows now, summing the lengths of attribute len_of; lens gets the first max lengths. user, if
+ * given, tells whether the card is logged in as the user. */
+static int count_objects(Reader *r, CK_OBJECT_CLASS cls, CK_ATTRIBUTE_TYPE len_of, CK_ULONG *lens, int max, CK_ULONG *sum, int *user)
 {
 	CK_SESSION_HANDLE h;
 	CK_OBJECT_HANDLE o;
@@ -177,7 +189,10 @@ static int count_objects(Reader *r, CK_OBJECT_CLASS cls, CK_ATTRIBUTE_TYPE len_o
 	CK_ATTRIBUTE t = { CKA_CLASS, &cls, sizeof cls };
 	int n = 0;
 	*sum = 0;
+	CK_SESSION_INFO si;
+	if (user) *user = 0;
 	if (H->C_OpenSession(r->hsm, CKF_SERIAL_SESSION | CKF_RW_SESSION, NULL, NULL, &h) != CKR_OK) return 0;
+	if (user) *user = H->C_GetSessionInfo(h, &si) == CKR_OK && si.state == CKS_RW_USER_FUNCTIONS;
 	if (H->C_FindObjectsInit(h, &t, 1) == CKR_OK) {
 		while (H->C_FindObjects(h, &o, 1, &cnt) == CKR_OK && cnt == 1) {
 			CK_ATTRIBUTE a = { len_of, NULL, 0 };
@@ -385,7 +400,7 @@ static U GetSlotInfo(U id, SLOTINFO *info)
 static void data_memory(Reader *r, int *all, int *fre, int *used, int *header)
 {
 	CK_ULONG lens[1], sum;
-	int n = count_objects(r, CKO_DATA, CKA_VALUE, lens, 0, &sum);
+	int n = count_objects(r, CKO_DATA, CKA_VALUE, lens, 0, &sum, NULL);
 	*all = DATA_CAPACITY;
 	*used = (int)sum;
 	*header = DATA_HEADER + DATA_ENTRY * n;
@@ -642,15 +657,21 @@ static U UnblockPIN(U h, B *puk, U pukLen, B *pin, U len)
 /* Key slots: bits 0-15 modulus size, bit 16 occupied; the card's private keys fill the first ones. */
 static U GetOKeiInfo(U id, U *buf, U *size)
 {
-	CK_ULONG lens[256], sum;
+	CK_ULONG lens[64], sum;
+	int user;
 	BEGIN;
 	CARD(id);
-	int keys = count_objects(r, CKO_PRIVATE_KEY, CKA_MODULUS, lens, 256, &sum);
-	U n = keys > KEY_SLOTS ? keys : KEY_SLOTS;
+	int keys = count_objects(r, CKO_PRIVATE_KEY, CKA_MODULUS, lens, 64, &sum, &user);
+	if (user) {
+		r->keys = keys < 64 ? keys : 64;
+		for (int i = 0; i < r->keys; i++) r->key_bits[i] = lens[i] ? (U)lens[i] * 8 : KEY_BITS;
+		save_state(r);
+	}
+	U n = r->keys > KEY_SLOTS ? r->keys : KEY_SLOTS;
 	if (buf && *size < n) rv = CKR_BUFFER_TOO_SMALL;
 	else if (buf)
 		for (U i = 0; i < n; i++)
-			buf[i] = (int)i < keys ? (i < 256 && lens[i] ? (U)lens[i] * 8 : KEY_BITS) | 0x10000 : KEY_BITS;
+			buf[i] = (int)i < r->keys ? r->key_bits[i] | 0x10000 : KEY_BITS;
 	*size = n;
 	END
 }

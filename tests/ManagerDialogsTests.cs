@@ -261,6 +261,26 @@ namespace cz.ralnoria.telvator.tests
 		}
 
 		[Fact]
+		public void KeySlotsShowTheCardsKeysAlsoAfterARestartBeforeLogin()
+		{
+			Func<CardInfoFull, int> used = c => c.Memory.KeySlots.Value.DifferentSizes.Values.Sum(k => k.Used);
+			AsymmetricCipherKeyPair key = NewKey();
+			CardPkiObject o = ImportPfx(key, NewCert(key, "Slots"));
+			Assert.Equal(1, used(card));
+			// A restart of the manager on the same card, which is not logged in.
+			module.Dispose();
+			using (Pkcs11Module restarted = StubCard.Load())
+			{
+				CardInfoFull c = (CardInfoFull)CardInfo.ReadCard(restarted.GetSlotList(true).Single());
+				c.Load();
+				Assert.Equal(1, used(c));
+				c.Login(Pin);
+				Run(c.PkiObjects[o.Id], "DeletePkiProc", null);
+				Assert.Equal(0, used(c));
+			}
+		}
+
+		[Fact]
 		public void CertificateAndKeysAreRelabelled()
 		{
 			AsymmetricCipherKeyPair key = NewKey();

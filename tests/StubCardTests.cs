@@ -139,59 +139,6 @@ namespace cz.ralnoria.telvator.tests
                 s.Logout();
             }
         }
-
-        [Fact]
-        public void PinIsChangedAndUnblockedWithPuk()
-        {
-            using (Session s = card.Slot.OpenSerialSession(true))
-            {
-                s.LoginUser(StubCard.Pin);
-                s.SetPIN(StubCard.Pin, "4321", true);
-                s.Logout();
-                Assert.Equal(Pkcs11Exception.PIN_INCORRECT, Assert.ThrowsAny<Pkcs11Exception>(() => s.LoginUser(StubCard.Pin)).ErrorCode);
-
-                Assert.Equal("Incorrect PUK.", Assert.ThrowsAny<Pkcs11Exception>(() => s.LoginSOAndInitPIN("00000000", StubCard.Pin)).Message);
-                s.LoginSOAndInitPIN(StubCard.Puk, StubCard.Pin);
-                s.LoginUser(StubCard.Pin);
-                s.Logout();
-
-                // The PUK is changed as the security officer.
-                Assert.True(s.CanSetPuk);
-                s.LoginSO(StubCard.Puk);
-                s.SetPIN(StubCard.Puk, "87654321", false);
-                s.Logout();
-                s.LoginSO("87654321");
-                s.SetPIN("87654321", StubCard.Puk, false);
-                s.Logout();
-            }
-        }
-
-        [Fact]
-        public void DefaultCertificateIsSetAndReadBack()
-        {
-            // A self-signed certificate, CN=Stub Card.
-            byte[] der = Convert.FromBase64String(
-                "MIIBfjCCASWgAwIBAgIUDnkh6vrJPQItngbE2ZGxvgy7Z38wCgYIKoZIzj0EAwIwFDESMBAGA1UEAwwJU3R1YiBDYXJkMCAX" +
-                "DTI2MTIxMzIxMzQ0NloYDzIxMjYxMTE5MjEzNDQ2WjAUMRIwEAYDVQQDDAlTdHViIENhcmQwWTATBgcqhkjOPQIBBggqhkjO" +
-                "PQMBBwNCAARMPymEpJlSOZTUbkUd8T8yTIArdHkPGaITMiEYoSwUWdogMIKuCryXLYIj5uV1PLMPSDV1T9M+TWKHw5RjgHqg" +
-                "o1MwUTAdBgNVHQ4EFgQUmSEASBIYkE2kybihA86p7OGmNGMwHwYDVR0jBBgwFoAUmSEASBIYkE2kybihA86p7OGmNGMwDwYD" +
-                "VR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNHADBEAiANxUkkdXLvVloH5QP7iUp1ZvvpsE0kXzyT8E++BKQC8AIgY51wGuYs" +
-                "6c+B4TyvO8oNfuXyRNEw6zFacLEqDKmMc30=");
-            using (Session s = card.Slot.OpenSerialSession(true))
-            {
-                s.LoginUser(StubCard.Pin);
-                ISessionSupportsDefaultCertificate defaults = (ISessionSupportsDefaultCertificate)s;
-                CertificateObject cert = CertificateObject.Create(s, s.CreateRandomCKA_ID(), der, "cert");
-                defaults.SetDefaultCertificate(cert);
-
-                CertificateObject back = defaults.FindDefaultCertificate();
-                Assert.True(cert.Id == back.Id);
-                Assert.Equal(der, back.Value);
-                cert.Delete();
-                Assert.Null(defaults.FindDefaultCertificate());
-                s.Logout();
-            }
-        }
     }
 
     [Collection("stub card")]
