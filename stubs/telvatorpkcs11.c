@@ -48,6 +48,7 @@ typedef unsigned char B;
 #define DATA_ENTRY 32      /* directory entry of each data object */
 #define KEY_SLOTS 8
 #define KEY_BITS 2048
+#define KEYS_KEPT 64       /* private keys whose sizes the state keeps */
 #define APPLET_MAJOR 3
 #define APPLET_MINOR 0
 #define APPLET_BUILD 1
@@ -77,7 +78,7 @@ typedef struct {
 	int pin_tries, puk_tries, pin_len, puk_len, pin_changed, puk_changed, def_len;
 	B def[128];            /* CKA_ID of the default certificate */
 	int keys;
-	U key_bits[64];        /* the private keys' sizes, as last counted while the card was logged in */
+	U key_bits[KEYS_KEPT]; /* the private keys' sizes, as last counted while the card was logged in */
 } Reader;
 typedef struct { U h; CK_SESSION_HANDLE hsm; int r; } Sess;
 
@@ -122,7 +123,7 @@ static void load_state(Reader *r)
 		if (!strcmp(k, "default_cert"))
 			for (r->def_len = 0; r->def_len < (int)sizeof r->def && sscanf(v + 2 * r->def_len, "%2hhx", &r->def[r->def_len]) == 1; r->def_len++);
 		if (!strcmp(k, "key_bits"))
-			for (char *b = v; r->keys < 64; b++) {
+			for (char *b = v; r->keys < KEYS_KEPT; b++) {
 				r->key_bits[r->keys++] = strtoul(b, &b, 10);
 				if (*b != ',') break;
 			}
@@ -657,13 +658,13 @@ static U UnblockPIN(U h, B *puk, U pukLen, B *pin, U len)
 /* Key slots: bits 0-15 modulus size, bit 16 occupied; the card's private keys fill the first ones. */
 static U GetOKeiInfo(U id, U *buf, U *size)
 {
-	CK_ULONG lens[64], sum;
+	CK_ULONG lens[KEYS_KEPT], sum;
 	int user;
 	BEGIN;
 	CARD(id);
-	int keys = count_objects(r, CKO_PRIVATE_KEY, CKA_MODULUS, lens, 64, &sum, &user);
+	int keys = count_objects(r, CKO_PRIVATE_KEY, CKA_MODULUS, lens, KEYS_KEPT, &sum, &user);
 	if (user) {
-		r->keys = keys < 64 ? keys : 64;
+		r->keys = keys < KEYS_KEPT ? keys : KEYS_KEPT;
 		for (int i = 0; i < r->keys; i++) r->key_bits[i] = lens[i] ? (U)lens[i] * 8 : KEY_BITS;
 		save_state(r);
 	}
