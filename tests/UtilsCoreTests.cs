@@ -62,6 +62,12 @@ namespace cz.ralnoria.telvator.tests
             user.Save();
             Assert.Equal("user", ConfigFile.Read(fileName, ConfigFileLocation.CurrentUserOrAllUsers)["key"]);
             Assert.Equal("all users", ConfigFile.Read(fileName, ConfigFileLocation.AllUsersOnly)["key"]);
+
+            // With no user's folder known, data that differs from the all-users file is not saved.
+            Environment.SetEnvironmentVariable("HOME", null);
+            user["key"] = "no home";
+            user.Save();
+            Assert.Equal("all users", ConfigFile.Read(fileName, ConfigFileLocation.CurrentUserOrAllUsers)["key"]);
         }
     }
 

@@ -69,6 +69,34 @@ namespace cz.ralnoria.telvator.tests
         }
     }
 
+    public class HintAndWizardTests
+    {
+        [Fact]
+        public void ClearedPasswordBoxShowsItsHintUnmasked()
+        {
+            using (HintTextBox box = new HintTextBox { HintText = "PIN" })
+            {
+                box.PasswordChar = '*';
+                box.Text = "1234";
+                Assert.Equal('*', box.PasswordChar);
+                box.Text = "";
+                Assert.Equal("", box.Text);
+                Assert.Equal('\0', box.PasswordChar);
+            }
+        }
+
+        [Fact]
+        public void WizardWithNoPagesIsCancelledOnClose()
+        {
+            using (WizardDialog dlg = new WizardDialog())
+            {
+                dlg.Show();
+                dlg.Close();
+                Assert.Equal(DialogResult.Cancel, dlg.DialogResult);
+            }
+        }
+    }
+
     public class DataObjectBackupTests
     {
         [Fact]

@@ -255,8 +255,9 @@ namespace cz.ralnoria.telvator.utils
                     if (readerState.EventState != readerState.AppState)
                     {
                         // update state
-                        if(cardStatusChanged!=null)
-                            cardStatusChanged(readerState.ReaderName, readerState.EventState);
+                        CardStatusChangedHandler handler = cardStatusChanged;
+                        if(handler!=null)
+                            handler(readerState.ReaderName, readerState.EventState);
                         readerState.AppState = readerState.EventState;
                         readerStates[i] = readerState;
                     }
@@ -267,8 +268,9 @@ namespace cz.ralnoria.telvator.utils
             {
                 // Any exception ends the monitor thread; this event is the only notice, and the
                 // thread field stays set until StopCardStatusDetection is called.
-                if (cardStatusChangedError != null)
-                    cardStatusChangedError(ex);
+                CardStatusChangedErrorHandler errorHandler = cardStatusChangedError;
+                if (errorHandler != null)
+                    errorHandler(ex);
             }
         }
 

@@ -167,8 +167,9 @@ namespace cz.ralnoria.telvator.utils {
             /// </summary>
             public OS ObjectOS {
                 get {
-                    if (Enum.IsDefined(typeof(OS), ObjectID))
-                        return (OS)ObjectID;
+                    int i = (ObjectID >> 24) & 0xff;
+                    if (Enum.IsDefined(typeof(OS), i))
+                        return (OS)i;
                     else
                         return OS.UNKNOWN;
                 }

@@ -263,9 +263,8 @@ namespace cz.ralnoria.telvator.utils.configuration
 		                    else
 		                        save = true;
 	
-		                    // userHome may be null here when the variable is unset; Path.Combine
-		                    // then throws before the try in the helper.
-		                    if (save)
+		                    // Nothing is written when the variable for the user's folder is unset.
+		                    if (save && userHome != null)
 		                        Save(serialized, userHome, fileName);
 		                    break;
 		        }

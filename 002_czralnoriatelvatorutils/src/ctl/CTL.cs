@@ -289,14 +289,16 @@ namespace cz.ralnoria.telvator.utils.ctl
                     // The name arrives as UTF-16 in a zero-filled buffer; the trailing nulls are
                     // removed.
                     string readerNameStr = System.Text.UnicodeEncoding.Unicode.GetString(readerName).Replace("\0", "");
-                    if (ReaderStatusChanged != null)
-                        ReaderStatusChanged(readerNameStr, what);
+                    WaitForEventHandler handler = ReaderStatusChanged;
+                    if (handler != null)
+                        handler(readerNameStr, what);
                 }
             }
             catch (Exception ex)
             {
-                if (ReaderStatusChangedError != null)
-                    ReaderStatusChangedError(ex);
+                CardStatusChangedErrorHandler errorHandler = ReaderStatusChangedError;
+                if (errorHandler != null)
+                    errorHandler(ex);
             }
             finally
             {

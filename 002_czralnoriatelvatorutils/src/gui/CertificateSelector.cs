@@ -22,6 +22,8 @@ namespace cz.ralnoria.telvator.utils.gui
             get { return this.pkcsProvider; }
             set
             {
+                if (pkcsProvider != null)
+                    pkcsProvider.PkcsCertificateListUpdate -= pkcsProvider_PkcsCertificateListUpdate;
                 this.pkcsProvider = value;
                 if (pkcsProvider != null)
                 {
@@ -438,6 +440,8 @@ namespace cz.ralnoria.telvator.utils.gui
             {
                 components.Dispose();
             }
+            if (disposing)
+                PkcsProvider = null;
             base.Dispose(disposing);
         }
 

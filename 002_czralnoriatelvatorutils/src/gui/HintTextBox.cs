@@ -67,12 +67,13 @@ namespace cz.ralnoria.telvator.utils.gui
             }
             set
             {
-                // Setting empty text puts the hint back in its colour, even while the box has
-                // focus.
+                // Setting empty text puts the hint back in its colour and unmasked, even while the
+                // box has focus.
                 if (value == "")
                 {
                     base.Text = HintText;
                     base.ForeColor = HintColor;
+                    base.PasswordChar = '\0';
                 }
                 else
                 {

@@ -302,10 +302,10 @@ namespace cz.ralnoria.telvator.utils.gui {
             else {
                 sorter.SortColumn = index;
                 sorter.Order = SortOrder.Ascending;
-                // ValueKind is only taken from the column when switching columns, so clicking the
-                // same column keeps the comparison kind in use.
-                sorter.ValueKind = col.ValueKind;
             }
+            // Taken from the column on every click, also on the first click of the initial sort
+            // column.
+            sorter.ValueKind = col.ValueKind;
             hdr.Invalidate();
             Sort();
         }
@@ -527,6 +527,7 @@ namespace cz.ralnoria.telvator.utils.gui {
                     sumWeighted += sizes[i];
                 }
             }            
+            g.Dispose();
             float[] computedSizes;
             // When the fixed columns alone fill the width, every column keeps its natural text
             // width and a horizontal scroll is left to AutoScroll.

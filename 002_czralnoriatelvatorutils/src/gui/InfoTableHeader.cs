@@ -123,9 +123,13 @@ namespace cz.ralnoria.telvator.utils.gui
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            // Nothing is painted, not even the background, while the owner is in a batch update.
+            // Nothing is painted, not even the background, while the owner is in a batch update;
+            // the paint is remembered and done at EndUpdate.
             if (IsUpdating)
+            {
+                InvalidateIfNotUpdating();
                 return;
+            }
 
             DrawHeaderRectangle(e.Graphics, 0, 0, Width - 1, Height - 1);
             if (owner == null)
@@ -230,6 +234,7 @@ namespace cz.ralnoria.telvator.utils.gui
         protected override void OnLostFocus(EventArgs e)
         {
             if (resizingHeader.HasValue) EndResizing();
+            base.OnLostFocus(e);
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace cz.ralnoria.telvator.utils.gui
                 return;
             }
 
-            dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            dir = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             if (dir != null && dir.Length > 0)
             {
                 Directory.SetCurrentDirectory(dir);

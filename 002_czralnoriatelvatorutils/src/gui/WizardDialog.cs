@@ -306,19 +306,23 @@ namespace cz.ralnoria.telvator.utils.gui {
         #endregion
         #region overridable methods
         protected virtual void onWizardCancel(CancelEventArgs e) {
-            _activePage.onWizardCancel(e);
+            if (_activePage != null)
+                _activePage.onWizardCancel(e);
         }
 
         protected virtual void onWizardNext(WizardPageEventArgs e) {
-            _activePage.onWizardNext(e);
+            if (_activePage != null)
+                _activePage.onWizardNext(e);
         }
 
         protected virtual void onWizardBack(WizardPageEventArgs e) {
-            _activePage.onWizardBack(e);
+            if (_activePage != null)
+                _activePage.onWizardBack(e);
         }
 
         protected virtual void onWizardFinish(System.ComponentModel.CancelEventArgs e) {
-            _activePage.onWizardFinish(e);
+            if (_activePage != null)
+                _activePage.onWizardFinish(e);
         }
         #endregion
 
