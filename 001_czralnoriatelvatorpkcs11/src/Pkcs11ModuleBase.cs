@@ -114,7 +114,8 @@ namespace cz.ralnoria.telvator.pkcs11
 
             List<Slot> list = new List<Slot>();
 
-            for (int i = 0; i < slots.Length; i++)
+            // slotCount is what the last call filled, which can be fewer than the array holds.
+            for (int i = 0; i < slotCount; i++)
             {
                 P11.CK_SLOT_INFO slotInfo;
                 rv = functions.C_GetSlotInfo(slots[i], out slotInfo);

@@ -127,9 +127,9 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         public void RunFormattingApplication(string readerName)
         {
             // Does nothing when the format tool was not found; the reader name is the tool's only
-            // argument.
+            // argument, quoted so that a name with spaces stays one argument.
             if (formatExePath != null)
-                Process.Start(formatExePath, readerName);
+                Process.Start(formatExePath, "\"" + readerName.Replace("\"", "\\\"") + "\"");
         }
         #endregion
         public override bool CanWaitForSlotEventWithNoSlots { get { return true; } }

@@ -52,11 +52,10 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
 
         protected override byte[] CreateRandomIdBytes()
         {
-            // Sixteen random bytes form a new object id. System.Random is not a cryptographic
-            // generator, and instances created in quick succession may share a seed.
+            // Sixteen random bytes from the cryptographic generator form a new object id.
             byte[] idBuf = new byte[16];
-            var rng = new Random();
-            rng.NextBytes(idBuf);
+            using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+                rng.GetBytes(idBuf);
             return idBuf;
         }
 
