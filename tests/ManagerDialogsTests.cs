@@ -349,6 +349,25 @@ namespace cz.ralnoria.telvator.tests
 			card.Login("1111");
 		}
 
+		[Fact]
+		public void ModuleDialogAsksForTheMandatoryFieldsOfTheChosenDriver()
+		{
+			using (PkcsModuleEditDlg dlg = new PkcsModuleEditDlg())
+			{
+				dlg.Show();
+				Button ok = (Button)dlg.Controls.Find("bOK", true)[0];
+				Func<TextBox> firstField = () => dlg.Controls.Find("panDriverParams", true)[0].Controls.OfType<TextBox>().First();
+				dlg.Controls.Find("txtName", true)[0].Text = "Mine";
+				Assert.False(ok.Enabled);
+				firstField().Text = "/usr/lib/libmine.so";
+				Assert.True(ok.Enabled);
+				// The gemalto.net driver's mandatory folder is empty, as its library is not installed.
+				((ComboBox)dlg.Controls.Find("cmbDriver", true)[0]).SelectedItem = "gemalto.net";
+				Assert.Equal("", firstField().Text);
+				Assert.False(ok.Enabled);
+			}
+		}
+
 		private class ModulesMenu : IPkcsModuleSelectorUI
 		{
 			internal string[] Names;

@@ -190,5 +190,21 @@ namespace cz.ralnoria.telvator.tests
                 main.Close();
             }
         }
+
+        [Fact]
+        public void SlotListUpdateAddsNewReadersAndDropsGoneOnes()
+        {
+            LoadCardSlot();
+            Slot[] slots = module.GetSlotList(false);
+            using (ReaderMenu menu = new ReaderMenu())
+            {
+                Func<string[]> rows = () => menu.Controls.OfType<ReaderMenuNode>().Where(n => n.MenuItemType == ReaderMenuItem.GENERAL).Select(n => n.Text).ToArray();
+                menu.LoadReaders(new[] { slots[0] });
+                menu.UpdateSlotList(slots);
+                Assert.Equal(slots.Select(s => s.Name), rows());
+                menu.UpdateSlotList(new[] { slots[1] });
+                Assert.Equal(new[] { slots[1].Name }, rows());
+            }
+        }
     }
 }

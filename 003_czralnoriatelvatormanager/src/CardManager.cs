@@ -40,8 +40,10 @@ namespace cz.ralnoria.telvator.manager
             // Empty handlers let the events be raised without a null check, so firing with no
             // subscribers never throws.
             this.CardChange += delegate(Slot slot, CardChangeType changeType, CardInfo loadedCardInfo) { };
-            // Same for SlotListChanged, which slotMonitor_SlotDisappeared raises directly.
+            // Same for SlotListChanged, which slotMonitor_SlotDisappeared raises directly, and for
+            // SlotMonitorThreadTerminated.
             this.SlotListChanged += delegate (Slot[] currentSlotList) { };
+            this.SlotMonitorThreadTerminated += delegate { };
         }
 
         public CardManager(IContainer container)

@@ -26,13 +26,17 @@ namespace cz.ralnoria.telvator.manager
             Brush b = new SolidBrush(BackColor);
 
             e.Graphics.FillRectangle(b, 0, 0, this.Width, this.Height);
+            b.Dispose();
 
-            e.Graphics.DrawImage(Properties.Resources.ralnoria_logo, 10, 5);
+            // Each read of a resource image gives a new bitmap, disposed once drawn.
+            using (Image logo = Properties.Resources.ralnoria_logo)
+                e.Graphics.DrawImage(logo, 10, 5);
 
             e.Graphics.DrawLine(p1, 7, 25, Width, 25);
             e.Graphics.DrawLine(p2, 7, 26, Width, 26);
 
-            e.Graphics.DrawImage(Properties.Resources.telvator_obrazek, this.Width - 100, 45);
+            using (Image picture = Properties.Resources.telvator_obrazek)
+                e.Graphics.DrawImage(picture, this.Width - 100, 45);
         }
     }
 }

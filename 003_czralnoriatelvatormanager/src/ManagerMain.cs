@@ -143,6 +143,8 @@ namespace cz.ralnoria.telvator.manager
             // module and every card command is disabled.
             SelectedNothing();
             toolStripKontejner.ContentPanel.Controls.Remove(cardManager);
+            cardManager?.Dispose();
+            cardManager = null;
             statusBar.Reset();
         }
 

@@ -180,8 +180,16 @@ namespace cz.ralnoria.telvator.manager {
           n.Slot = buffer[n.Slot.Id];
           newList.Add(n);
           buffer.Remove(n.Slot.Id);
-        } else if(selectedNode != null && selectedNode.Slot == n.Slot) currentSlotRemoved = true;
+        } else {
+          if(selectedNode != null && selectedNode.Slot == n.Slot) currentSlotRemoved = true;
+          // The rows of a reader that went away are disposed, with its sub-rows.
+          foreach(ReaderSubNode sub in n.SubNodes) sub.Dispose();
+          n.Dispose();
+        }
       }
+      // Slots left in the buffer are readers the menu did not know yet.
+      foreach(Slot s in slots)
+        if(buffer.ContainsKey(s.Id)) newList.Add(new ReaderNode(this, s));
       readerNodes = newList;
 
       Controls.Clear();

@@ -98,5 +98,17 @@ namespace cz.ralnoria.telvator.manager
 				Invalidate();
 			}
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				selectBrush.Dispose();
+				hoverBrush.Dispose();
+				linePen.Dispose();
+				itemFmt.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 	}
 }

@@ -72,7 +72,7 @@ namespace cz.ralnoria.telvator.manager
 			e.Graphics.DrawString(Text, Menu.Font, Brushes.Black, textRect, itemFmt);
 		}
 
-		public override Slot Slot { get { return slot; } set { slot = value; Text = slot.Name; Update(); } }
+		public override Slot Slot { get { return slot; } set { slot = value; Text = slot.Name; Refresh(); } }
 
 		public override ReaderMenuItem MenuItemType { get { return ReaderMenuItem.GENERAL; } }
 

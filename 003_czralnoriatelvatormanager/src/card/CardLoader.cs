@@ -65,7 +65,9 @@ namespace cz.ralnoria.telvator.manager.card
         {
             while (taskSemaphore.WaitOne())
             {
-                CardLoaderTask task = tasks.Dequeue();
+                CardLoaderTask task;
+                lock (tasks)
+                    task = tasks.Dequeue();
                 switch (task.Task)
                 {
                     case CardLoaderTaskType.TERMINATE:
@@ -79,11 +81,12 @@ namespace cz.ralnoria.telvator.manager.card
 
 
         /// <summary>
-        /// The queue has no lock of its own, so tasks should be issued from one thread at a time.
+        /// The queue is locked, as the worker thread dequeues from it meanwhile.
         /// </summary>
         private void IssueTask(CardLoaderTask t)
         {
-            tasks.Enqueue(t);
+            lock (tasks)
+                tasks.Enqueue(t);
             taskSemaphore.Release();
         }
 

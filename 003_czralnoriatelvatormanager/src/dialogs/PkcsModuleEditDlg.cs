@@ -200,6 +200,7 @@ namespace cz.ralnoria.telvator.manager.dialogs
 					else
 						this.Width = EmptyWidth;
 				}
+				EnableDisableOk();
 			}
 		}
 
