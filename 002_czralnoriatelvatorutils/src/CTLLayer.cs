@@ -55,27 +55,27 @@ namespace cz.ralnoria.telvator.utils
                 // Lock-free add: the combined delegate is stored only if the field still holds the
                 // value read; if another thread changed it first, the loop retries against the new
                 // value.
-                CardStatusChangedHandler _csc = cardStatusChanged;
-                CardStatusChangedHandler _csc2;
+                CardStatusChangedHandler current = cardStatusChanged;
+                CardStatusChangedHandler expected;
                 do
                 {
-                    _csc2 = _csc;
-                    CardStatusChangedHandler _csc3 = (CardStatusChangedHandler)System.Delegate.Combine(_csc2, value);
-                    _csc = System.Threading.Interlocked.CompareExchange(ref cardStatusChanged, _csc3, _csc2);
-                }while(_csc != _csc2);
+                    expected = current;
+                    CardStatusChangedHandler updated = (CardStatusChangedHandler)System.Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref cardStatusChanged, updated, expected);
+                }while(current != expected);
             }
             remove
             {
 				// Same compare-and-swap loop as add, so concurrent subscribe and unsubscribe calls
 				// never lose an update.
-				CardStatusChangedHandler _csc = cardStatusChanged;
-                CardStatusChangedHandler _csc2;
+				CardStatusChangedHandler current = cardStatusChanged;
+                CardStatusChangedHandler expected;
                 do
                 {
-                    _csc2 = _csc;
-                    CardStatusChangedHandler _csc3 = (CardStatusChangedHandler)System.Delegate.Remove(_csc2, value);
-                    _csc = System.Threading.Interlocked.CompareExchange(ref cardStatusChanged, _csc3, _csc2);
-                }while(_csc != _csc2);
+                    expected = current;
+                    CardStatusChangedHandler updated = (CardStatusChangedHandler)System.Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref cardStatusChanged, updated, expected);
+                }while(current != expected);
             }
         }
 
@@ -85,25 +85,25 @@ namespace cz.ralnoria.telvator.utils
             add
             {
 				// Same lock-free pattern as CardStatusChanged, applied to the error event.
-				CardStatusChangedErrorHandler _csc = cardStatusChangedError;
-                CardStatusChangedErrorHandler _csc2;
+				CardStatusChangedErrorHandler current = cardStatusChangedError;
+                CardStatusChangedErrorHandler expected;
                 do
                 {
-                    _csc2 = _csc;
-                    CardStatusChangedErrorHandler _csc3 = (CardStatusChangedErrorHandler)System.Delegate.Combine(_csc2, value);
-                    _csc = System.Threading.Interlocked.CompareExchange(ref cardStatusChangedError, _csc3, _csc2);
-                }while(_csc != _csc2);
+                    expected = current;
+                    CardStatusChangedErrorHandler updated = (CardStatusChangedErrorHandler)System.Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref cardStatusChangedError, updated, expected);
+                }while(current != expected);
             }
             remove
             {
-				CardStatusChangedErrorHandler _csc = cardStatusChangedError;
-                CardStatusChangedErrorHandler _csc2;
+				CardStatusChangedErrorHandler current = cardStatusChangedError;
+                CardStatusChangedErrorHandler expected;
                 do
                 {
-                    _csc2 = _csc;
-                    CardStatusChangedErrorHandler _csc3 = (CardStatusChangedErrorHandler)System.Delegate.Remove(_csc2, value);
-                    _csc = System.Threading.Interlocked.CompareExchange(ref cardStatusChangedError, _csc3, _csc2);
-                }while(_csc != _csc2);
+                    expected = current;
+                    CardStatusChangedErrorHandler updated = (CardStatusChangedErrorHandler)System.Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref cardStatusChangedError, updated, expected);
+                }while(current != expected);
             }
         }
 

@@ -231,11 +231,11 @@ namespace cz.ralnoria.telvator.utils {
                     CardDetectionNative.CtlTransmitProc, cardHandle, out card_desc_native);
             CheckError("CardDescription", err_code);
 
-            int l = card_desc_native.cardManagerAIDLength;
+            int aidLength = card_desc_native.cardManagerAIDLength;
             byte[] cardManagerAID = null;
-            if(l > 0) {
-                cardManagerAID = new byte[l];
-                for (int i = 0; i < l; i++) {
+            if(aidLength > 0) {
+                cardManagerAID = new byte[aidLength];
+                for (int i = 0; i < aidLength; i++) {
                     cardManagerAID[i] = Marshal.ReadByte(card_desc_native.cardManagerAID, i);
                 }
             }

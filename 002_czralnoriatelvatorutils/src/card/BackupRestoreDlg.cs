@@ -43,14 +43,14 @@ namespace cz.ralnoria.telvator.utils.card {
             base.Dispose(disposing);
         }
         private void InitializeComponent() {
-            ComponentResourceManager re = new ComponentResourceManager(typeof(BackupRestoreDlg));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(BackupRestoreDlg));
             this.SuspendLayout();
             // 
             // form
             //
             this.AccessibleDescription = null;
             this.AccessibleName = null;
-            re.ApplyResources(this, "$this");
+            resources.ApplyResources(this, "$this");
             this.BackgroundImage = null;
             this.Font = null;
             this.Icon = null;

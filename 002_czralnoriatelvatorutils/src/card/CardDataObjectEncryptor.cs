@@ -60,13 +60,13 @@ namespace cz.ralnoria.telvator.utils.card {
             return ret;
         }
         private static byte[] Transform(bool encrypt, byte[] input, string password) {
-            IBlockCipher c = new DesEngine();
+            IBlockCipher cipher = new DesEngine();
             byte[] key = HashPassword(password);
-            byte[] in_data = PrepareData(input, c.GetBlockSize());
+            byte[] in_data = PrepareData(input, cipher.GetBlockSize());
             byte[] out_data = new byte[in_data.Length];
-            c.Init(encrypt, new KeyParameter(key, 0, 8));
-            for (int i = 0; i < in_data.Length; i += c.GetBlockSize()) {
-                c.ProcessBlock(in_data, i, out_data, i);
+            cipher.Init(encrypt, new KeyParameter(key, 0, 8));
+            for (int i = 0; i < in_data.Length; i += cipher.GetBlockSize()) {
+                cipher.ProcessBlock(in_data, i, out_data, i);
             }
             return out_data;
         }
@@ -111,28 +111,28 @@ namespace cz.ralnoria.telvator.utils.card {
                 data = new byte[s.Length];
                 s.Read(data, 0, data.Length);
             }
-            byte[] tmp_buffer = DecryptData(data, password);
+            byte[] decrypted_data = DecryptData(data, password);
             //kontrola hlavicky souboru
             {
                 byte[] file_header = FileHeader;
                 for (int i = 0; i < FileHeader.Length; i++) {
-                    if (file_header[i] != tmp_buffer[i]) {
+                    if (file_header[i] != decrypted_data[i]) {
                         throw new DataObjectBackupInvalidPassword();
                     }
                 }
                 CardDataObjectEncryptor ret = new CardDataObjectEncryptor();
-                byte[] app_id = new byte[BitConverter.ToInt32(tmp_buffer, 0x10)];
-                byte[] label = new byte[BitConverter.ToInt32(tmp_buffer, 0x14)];
-                ret.Contents = new byte[BitConverter.ToInt32(tmp_buffer, 0x18)];
-                ret.IsPublic = tmp_buffer[0x1C] == 0x01;
-                ret.MaxSize = BitConverter.ToInt32(tmp_buffer, 0x20);
+                byte[] app_id = new byte[BitConverter.ToInt32(decrypted_data, 0x10)];
+                byte[] label = new byte[BitConverter.ToInt32(decrypted_data, 0x14)];
+                ret.Contents = new byte[BitConverter.ToInt32(decrypted_data, 0x18)];
+                ret.IsPublic = decrypted_data[0x1C] == 0x01;
+                ret.MaxSize = BitConverter.ToInt32(decrypted_data, 0x20);
 
                 int pos = 0x24;
-                Array.Copy(tmp_buffer, pos, app_id, 0, app_id.Length);
+                Array.Copy(decrypted_data, pos, app_id, 0, app_id.Length);
                 pos += app_id.Length;
-                Array.Copy(tmp_buffer, pos, label, 0, label.Length);
+                Array.Copy(decrypted_data, pos, label, 0, label.Length);
                 pos += label.Length;
-                Array.Copy(tmp_buffer, pos, ret.Contents, 0, ret.Contents.Length);
+                Array.Copy(decrypted_data, pos, ret.Contents, 0, ret.Contents.Length);
                 pos += ret.Contents.Length;
 
                 ret.AppId = System.Text.Encoding.Default.GetString(app_id);

@@ -33,16 +33,16 @@ namespace cz.ralnoria.telvator.utils.configuration
 		private static Dictionary<string, string> ReadEntries(StreamReader sre)
 		{
 			Dictionary<string, string> entries = new Dictionary<string, string>();
-			String s;
-			while ((s = sre.ReadLine()) != null)
+			String line;
+			while ((line = sre.ReadLine()) != null)
 			{
-				int index = s.IndexOf('=');
+				int index = line.IndexOf('=');
 				// Skips lines with no '=', with '=' first (empty key) or with '=' last (empty
 				// value), so "a=" is dropped on load.
-				if (index >= 1 && index != s.Length - 1)
+				if (index >= 1 && index != line.Length - 1)
 				{
-					String key = s.Substring(0, index).Trim();
-					String val = s.Substring(index + 1);
+					String key = line.Substring(0, index).Trim();
+					String val = line.Substring(index + 1);
 					// Removes only the one space the writer puts after '='; "k =  v" keeps " v".
 					// Keys are trimmed but values are not.
 					if (val.StartsWith(" "))

@@ -33,9 +33,9 @@ namespace cz.ralnoria.telvator.utils.gui {
         protected override void OnPaint(PaintEventArgs e) {
             base.OnPaint(e);
             int y = edge == RuleEdge.Top ? 0 : Height - 2;
-            using (Pen d = new Pen(dark), l = new Pen(light)) {
-                e.Graphics.DrawLine(d, 0, y, Width, y);
-                e.Graphics.DrawLine(l, 0, y + 1, Width, y + 1);
+            using (Pen darkPen = new Pen(dark), lightPen = new Pen(light)) {
+                e.Graphics.DrawLine(darkPen, 0, y, Width, y);
+                e.Graphics.DrawLine(lightPen, 0, y + 1, Width, y + 1);
             }
         }
     }

@@ -466,9 +466,9 @@ namespace cz.ralnoria.telvator.utils.gui {
         private float GetLongestValue(int columnIndex,Graphics g) {
             float max = 0;            
             foreach (InfoTableItem it in Items) {                
-                float tmp = GetSubItemWidth(it, columnIndex, g);
-                if (tmp > max) {
-                    max = tmp;
+                float width = GetSubItemWidth(it, columnIndex, g);
+                if (width > max) {
+                    max = width;
                 }
             }
             // The column title plus 10 pixels is a lower bound, so an empty table still fits the

@@ -262,10 +262,10 @@ namespace cz.ralnoria.telvator.utils.gui {
             // check for pending activity
             bool anyHide = false;
             foreach (WizardPage p in _pages) {
-                WizardDoneEventArgs e2 = new WizardDoneEventArgs();
-                p.onWizardDone(e2);
-                p.hidePending = e2.wait;
-                anyHide = anyHide || e2.wait;
+                WizardDoneEventArgs doneArgs = new WizardDoneEventArgs();
+                p.onWizardDone(doneArgs);
+                p.hidePending = doneArgs.wait;
+                anyHide = anyHide || doneArgs.wait;
             }
             if (!anyHide) {
                 this.DialogResult = finish ? DialogResult.OK : DialogResult.Cancel;

@@ -60,8 +60,8 @@ namespace cz.ralnoria.telvator.utils.card.wizardpages
             {
                 // Throws an invalid cast if this page is hosted by another wizard type; the catch
                 // below would then show that as an error.
-                BackupRestoreDlg w = (BackupRestoreDlg)getWizard();
-                w.DecryptedData = CardDataObjectEncryptor.DecryptBackupFile(txtPath.Text, txtPass.Text);
+                BackupRestoreDlg dlg = (BackupRestoreDlg)getWizard();
+                dlg.DecryptedData = CardDataObjectEncryptor.DecryptBackupFile(txtPath.Text, txtPass.Text);
                 return true;
             }
             catch (Exception ex)
