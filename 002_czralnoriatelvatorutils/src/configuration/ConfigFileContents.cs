@@ -83,17 +83,17 @@ namespace cz.ralnoria.telvator.utils.configuration
 			String[] names = path.Split('.');
 			ConfigEntry current = root;
 			int i;
-			ConfigEntry newEntry;
+			ConfigEntry child;
 	
 			for (i = 0; i < names.Length; i++)
 			{
-				newEntry = current[names[i]];
-				if(newEntry == null)
+				child = current[names[i]];
+				if(child == null)
 				{
-					newEntry = current.Add(names[i]);
+					child = current.Add(names[i]);
 					SetChanged();
 				}
-				current = newEntry;
+				current = child;
 			}
 	
 			if(current.Value != val)

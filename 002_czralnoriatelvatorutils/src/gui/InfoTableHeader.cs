@@ -177,16 +177,16 @@ namespace cz.ralnoria.telvator.utils.gui
             int current = resizingHeader.Value;
             // The new width is measured from the left edge of the column, which is the previous
             // column's right edge, or 0 for the first column.
-            int width = current == 0 ? 0 : resizeLines[current - 1];
+            int columnLeft = current == 0 ? 0 : resizeLines[current - 1];
             // A cursor dragged at or left of the column's left edge would give zero or negative
             // width. The minimum of 5 applies in that case too.
-            int resizedValue = x > width ? x - width : 1;
+            int resizedValue = x > columnLeft ? x - columnLeft : 1;
             if (resizedValue < 5)
                 resizedValue = 5;
 
             owner.Columns[current].SetWidthNoUpdate(resizedValue);
 
-            int lastline = width;
+            int lastline = columnLeft;
             // Only borders from the resized column onward move. Earlier entries stay valid, so the
             // running totals are rebuilt from that column's left edge.
             for (int i = current; i < owner.Columns.Count; i++)

@@ -137,8 +137,8 @@ namespace cz.ralnoria.telvator.utils.gui
                 r = this.GetTabRect(this.TabPages.Count - 1); //posledni tabpage
                 // Fills the rest of the strip to the right of the last tab, starting 5 pixels
                 // higher.
-                RectangleF leftRect = new RectangleF(r.X + r.Width, r.Y - 5, this.Width - (r.X + r.Width), r.Height + 5);
-                e.Graphics.FillRectangle(backBrush, leftRect);
+                RectangleF remainingRect = new RectangleF(r.X + r.Width, r.Y - 5, this.Width - (r.X + r.Width), r.Height + 5);
+                e.Graphics.FillRectangle(backBrush, remainingRect);
             }
 
             PaintTabText(e, foreBrush);

@@ -123,9 +123,9 @@ namespace cz.ralnoria.telvator.utils.gui {
                 _activePage = oldPage;
             }
             // Hides every other page, or the newly chosen one again if it vetoed.
-            foreach (WizardPage oldActive in _pages) {
-                if (oldActive != _activePage) {
-                    oldActive.Visible = false;
+            foreach (WizardPage page in _pages) {
+                if (page != _activePage) {
+                    page.Visible = false;
                 }
             }
         }
