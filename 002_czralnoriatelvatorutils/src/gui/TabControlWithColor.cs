@@ -158,8 +158,6 @@ namespace cz.ralnoria.telvator.utils.gui
         #region events
         private void TabControlWithColor_DrawItem(object sender, DrawItemEventArgs e)
         {
-            TabPage page = this.TabPages[e.Index];
-
             if (!System.Windows.Forms.VisualStyles.VisualStyleRenderer.IsSupported)
             {
                 DrawItemNoVisualStyle(e);

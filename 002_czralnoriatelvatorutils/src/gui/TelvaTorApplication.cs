@@ -271,7 +271,7 @@ namespace cz.ralnoria.telvator.utils.gui
                         int len = 0;
                         for (; len < pathBuffer.Length; len++)
                         {
-                            if (pathBuffer[len] == (byte)0)
+                            if (pathBuffer[len] == 0)
                                 break;
                         }
                         // A failed call leaves the cache null, so the native call is retried on
