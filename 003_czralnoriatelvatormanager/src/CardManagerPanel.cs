@@ -484,9 +484,9 @@ namespace cz.ralnoria.telvator.manager
                 LoginProc, p);
             if (ex != null)
             {
-                // Pkcs11Exception with error code 80 is not shown. Every other failure is
-                // reported.
-                if (!(ex is Pkcs11Exception) || ((Pkcs11Exception)ex).ErrorCode != 80u)
+                // Pkcs11Exception with error code FUNCTION_CANCELED is not shown. Every other
+                // failure is reported.
+                if (!(ex is Pkcs11Exception) || ((Pkcs11Exception)ex).ErrorCode != Pkcs11Exception.FUNCTION_CANCELED)
                 {
                     Program.ShowError(this, ex.Message);
                 }

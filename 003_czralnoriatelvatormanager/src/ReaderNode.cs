@@ -36,7 +36,7 @@ namespace cz.ralnoria.telvator.manager
 			}
 
 			Width = menu.ClientRectangle.Width;
-			Height = 55;
+			Height = ReaderMenu.ReaderNodeHeight;
 		}
 
 		protected override void PaintNodeContent(PaintEventArgs e)

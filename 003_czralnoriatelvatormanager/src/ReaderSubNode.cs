@@ -24,8 +24,8 @@ namespace cz.ralnoria.telvator.manager
 				case ReaderMenuItem.DATA:
 				case ReaderMenuItem.MEMORY:
 				case ReaderMenuItem.PINPUK:
-					Width = parentNode.Menu.ClientRectangle.Width - 40;
-					Height = 30;
+					Width = parentNode.Menu.ClientRectangle.Width - ReaderMenu.SubNodeOffsetX;
+					Height = ReaderMenu.ReaderSubNodeHeight;
 					break;
 				default:
 					throw new ArgumentException("itemType");
