@@ -212,8 +212,7 @@ namespace cz.ralnoria.telvator.manager
         /// </summary>
         public Slot[] LoadReaders()
         {
-            Slot[] sl;
-            sl = pkcs11.GetSlotList();
+            Slot[] sl = pkcs11.GetSlotList();
             foreach (var item in sl)
             {
                 AddCardLoader(item);

@@ -447,7 +447,7 @@ namespace cz.ralnoria.telvator.manager
         {
             // A slot without card info, or with info that is not CardInfoFull, counts as a failed
             // login without any message.
-            CardInfoFull ci = null; ;
+            CardInfoFull ci = null;
             try
             {
                 ci = cardMan.CardInfos[slotID] as CardInfoFull;

@@ -210,7 +210,6 @@ namespace cz.ralnoria.telvator.manager
 
         private void button_EnabledChanged(object sender, EventArgs e)
         {
-            ToolStripButton button = (ToolStripButton)sender;
         }
 
         private void item_MouseEnter(Object sender, EventArgs e)

@@ -40,8 +40,7 @@ namespace cz.ralnoria.telvator.manager.card
         /// </summary>
         private void TryToLoad(Slot s)
         {
-            CardInfo info = null;
-            info = CardInfo.ReadCard(s);
+            CardInfo info = CardInfo.ReadCard(s);
             if (info is CardInfoFull)
             {
                 try

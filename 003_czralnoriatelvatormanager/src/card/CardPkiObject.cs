@@ -151,10 +151,10 @@ namespace cz.ralnoria.telvator.manager.card
             {
                 if (data != null)
                 {
-                    this.X509Cert = new X509Certificate2((byte[])data);
+                    this.X509Cert = new X509Certificate2(data);
                     X509KeySize = X509Cert.PublicKey.Key.KeySize;
-                    CertCanBeSetDefault = CanBeDefault((byte[])data);
-                    CertCanLoginOS = CanLoginOS((byte[])data);
+                    CertCanBeSetDefault = CanBeDefault(data);
+                    CertCanLoginOS = CanLoginOS(data);
                 }
                 else
                 {

@@ -139,10 +139,9 @@ namespace cz.ralnoria.telvator.manager.dialogs
 				if (cmbDriver.SelectedIndex != -1)
 				{
 					Pkcs11Driver d = Pkcs11Drivers.Get((string)cmbDriver.SelectedItem);
-					Pkcs11DriverUIParam[] adp = d.Params;
 					int vpos = 0;
 					int maxWidth = 0;
-					foreach (Pkcs11DriverUIParam p in adp)
+					foreach (Pkcs11DriverUIParam p in d.Params)
 					{
 						TextBox txtParam = new TextBox();
 						Label lblParam = new Label();
