@@ -150,8 +150,8 @@ namespace cz.ralnoria.telvator.tests
 		/// </summary>
 		private CardPkiObject ImportPfx(AsymmetricCipherKeyPair key, BcCertificate cert)
 		{
-			object[] m = ReadPfx(NewPfx(key, cert, "secret"), "secret");
-			Run(card, "ImportPkcs12Proc", Param(typeof(CardInfoFull), "ImportPkcs12Param", "PrivateKey", m[0], "PublicKey", m[1], "X509", m[2]));
+			object[] material = ReadPfx(NewPfx(key, cert, "secret"), "secret");
+			Run(card, "ImportPkcs12Proc", Param(typeof(CardInfoFull), "ImportPkcs12Param", "PrivateKey", material[0], "PublicKey", material[1], "X509", material[2]));
 			card = Reload(true);
 			return card.PkiObjects.Values.Single(o => o.X509Cert != null && o.X509Cert.Subject == cert.SubjectDN.ToString());
 		}

@@ -163,28 +163,28 @@ namespace cz.ralnoria.telvator.manager
         /// </summary>
         private void RemoveDisappearedSlotsFromDicts(Slot[] currentSlotList)
         {
-            Dictionary<ulong, CardInfo> newDict = new Dictionary<ulong, CardInfo>();
-            Dictionary<ulong, CardLoader> newDict2 = new Dictionary<ulong, CardLoader>();
+            Dictionary<ulong, CardInfo> newCardInfos = new Dictionary<ulong, CardInfo>();
+            Dictionary<ulong, CardLoader> newCardLoaders = new Dictionary<ulong, CardLoader>();
             foreach (Slot s in currentSlotList)
             {
                 if (cardInfos.ContainsKey(s.Id))
                 {
-                    newDict.Add(s.Id, cardInfos[s.Id]);
+                    newCardInfos.Add(s.Id, cardInfos[s.Id]);
                 }
                 if (cardLoaders.ContainsKey(s.Id))
                 {
-                    newDict2.Add(s.Id, cardLoaders[s.Id]);
+                    newCardLoaders.Add(s.Id, cardLoaders[s.Id]);
                 }
             }
             foreach (var item in cardLoaders)
             {
-                if (!newDict2.ContainsKey(item.Key))
+                if (!newCardLoaders.ContainsKey(item.Key))
                 {
                     item.Value.SendTerminateCommand();
                 }
             }
-            cardInfos = newDict;
-            cardLoaders = newDict2;
+            cardInfos = newCardInfos;
+            cardLoaders = newCardLoaders;
         }
 
         public delegate void SlotListChangedProc(Slot[] currentSlotList);
@@ -192,11 +192,11 @@ namespace cz.ralnoria.telvator.manager
 
         private void slotMonitor_SlotDisappeared()
         {
-            Slot[] ss = pkcs11.GetSlotList();
+            Slot[] currentSlotList = pkcs11.GetSlotList();
             // Listeners are told about the new list before the dictionaries are trimmed, so during
             // the event CardInfos can still hold removed slots.
-            SlotListChanged(ss);
-            RemoveDisappearedSlotsFromDicts(ss);
+            SlotListChanged(currentSlotList);
+            RemoveDisappearedSlotsFromDicts(currentSlotList);
         }
 
         public event cz.ralnoria.telvator.pkcs11.SlotMonitorThreadTerminatedEventHandler SlotMonitorThreadTerminated;
@@ -212,12 +212,12 @@ namespace cz.ralnoria.telvator.manager
         /// </summary>
         public Slot[] LoadReaders()
         {
-            Slot[] sl = pkcs11.GetSlotList();
-            foreach (var item in sl)
+            Slot[] slots = pkcs11.GetSlotList();
+            foreach (var item in slots)
             {
                 AddCardLoader(item);
             }
-            return sl;
+            return slots;
         }
 
         public bool CanWaitForSlotEventWithNoSlots

@@ -533,12 +533,12 @@ namespace cz.ralnoria.telvator.manager
         {
             try
             {
-                string[] a = (string[])o.GetData(DataFormats.FileDrop);
-                if (a.Length != 1)
+                string[] files = (string[])o.GetData(DataFormats.FileDrop);
+                if (files.Length != 1)
                 {
                     return null;
                 }
-                return a[0].Trim();
+                return files[0].Trim();
             } 
             catch
             {

@@ -5,8 +5,8 @@ namespace cz.ralnoria.telvator.manager
 {
     class ManagerInfoFooter : UserControl
     {
-        private Pen p1 = new Pen(Color.FromArgb(166, 219, 189));
-        private Pen p2 = new Pen(Color.FromArgb(64, 177, 113));
+        private Pen upperLinePen = new Pen(Color.FromArgb(166, 219, 189));
+        private Pen lowerLinePen = new Pen(Color.FromArgb(64, 177, 113));
 
         public ManagerInfoFooter()
             : base()
@@ -32,8 +32,8 @@ namespace cz.ralnoria.telvator.manager
             using (Image logo = Properties.Resources.ralnoria_logo)
                 e.Graphics.DrawImage(logo, 10, 5);
 
-            e.Graphics.DrawLine(p1, 7, 25, Width, 25);
-            e.Graphics.DrawLine(p2, 7, 26, Width, 26);
+            e.Graphics.DrawLine(upperLinePen, 7, 25, Width, 25);
+            e.Graphics.DrawLine(lowerLinePen, 7, 26, Width, 26);
 
             using (Image picture = Properties.Resources.telvator_obrazek)
                 e.Graphics.DrawImage(picture, this.Width - 100, 45);

@@ -78,9 +78,9 @@ namespace cz.ralnoria.telvator.manager.dialogs
 					continue;
 				// Without a key usage extension the key may do everything; otherwise signing follows
 				// digitalSignature/nonRepudiation and key exchange keyEncipherment/dataEncipherment.
-				bool[] ku = c.Certificate.GetKeyUsage();
-				bool sign = ku == null || ku[0] || ku[1];
-				bool exchange = ku == null || ku[2] || ku[3];
+				bool[] keyUsage = c.Certificate.GetKeyUsage();
+				bool sign = keyUsage == null || keyUsage[0] || keyUsage[1];
+				bool exchange = keyUsage == null || keyUsage[2] || keyUsage[3];
 
 				privateKey = new PrivateKeyMaterial();
 				privateKey.Modulus = k.Modulus.ToByteArrayUnsigned();

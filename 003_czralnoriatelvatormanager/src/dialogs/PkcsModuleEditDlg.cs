@@ -205,15 +205,15 @@ namespace cz.ralnoria.telvator.manager.dialogs
 
 		private void btn_Click(object sender, EventArgs e)
 		{
-			OpenFileButtonTag vp = ((Button)sender).Tag as OpenFileButtonTag;
-			if (vp.FileDlg != null)
+			OpenFileButtonTag buttonTag = ((Button)sender).Tag as OpenFileButtonTag;
+			if (buttonTag.FileDlg != null)
 			{
-				if (vp.FileDlg.ShowDialog(this) == DialogResult.OK)
-					vp.Txt.Text = vp.FileDlg.FileName;
+				if (buttonTag.FileDlg.ShowDialog(this) == DialogResult.OK)
+					buttonTag.Txt.Text = buttonTag.FileDlg.FileName;
 			}
 			else
-				if (vp.FolderDlg.ShowDialog(this) == DialogResult.OK)
-				vp.Txt.Text = vp.FolderDlg.SelectedPath;
+				if (buttonTag.FolderDlg.ShowDialog(this) == DialogResult.OK)
+				buttonTag.Txt.Text = buttonTag.FolderDlg.SelectedPath;
 		}
 
 		private void EnableDisableOk()
