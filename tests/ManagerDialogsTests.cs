@@ -26,9 +26,11 @@ using BcCertificate = Org.BouncyCastle.X509.X509Certificate;
 namespace cz.ralnoria.telvator.tests
 {
 	/// <summary>
-	/// The jobs of the manager's dialogs, run through the card code that the dialogs' OK paths call
-	/// (the operation procedures that CardOperationDlg runs), with the values the dialogs give,
-	/// against a card made by stubs/make-card.sh behind the stand-in module.
+	/// The card operations behind the manager's dialogs (PKCS#12, certificate and data object
+	/// import, export, backup and restore, labels, deletion, the default certificate, PIN and PUK,
+	/// PKCS#11 module settings), run through the card code that the dialogs' OK paths call (the
+	/// operation procedures that CardOperationDlg runs), with the values the dialogs give, against
+	/// a card made by stubs/make-card.sh behind the stand-in module.
 	/// </summary>
 	[Collection("stub card")]
 	public class ManagerDialogsTests : IDisposable
