@@ -98,7 +98,7 @@ namespace cz.ralnoria.telvator.pkcs11
         }
         public AttributeTemplate AddBBOOL(uint attr, bool val)
         {
-            return AddBYTE(attr, val ? (byte)1 : (byte)0);            
+            return AddBYTE(attr, val ? P11.CK_TRUE : P11.CK_FALSE);            
         }
         public AttributeTemplate AddBytes(uint attr, byte[] data)
         {

@@ -21,8 +21,8 @@ namespace cz.ralnoria.telvator.pkcs11
             args.LockMutex = IntPtr.Zero;
             args.pReserved = IntPtr.Zero;
             args.UnlockMutex = IntPtr.Zero;
-            // 2 is CKF_OS_LOCKING_OK, with no mutex callbacks supplied.
-            args.flags = 2;
+            // OS locking, with no mutex callbacks supplied.
+            args.flags = CKF_OS_LOCKING_OK;
 
             // The pointer size chooses which library to load, so the library's bitness matches the
             // process.

@@ -99,7 +99,7 @@ namespace cz.ralnoria.telvator.pkcs11
         {
             UInt32 slotCount = 0;
             // First call with a null buffer gets only the count.
-            CheckOK(functions.C_GetSlotList(onlyWithToken ? (byte)1 : (byte)0, null, ref slotCount));
+            CheckOK(functions.C_GetSlotList(onlyWithToken ? P11.CK_TRUE : P11.CK_FALSE, null, ref slotCount));
             UInt32[] slots;
             UInt32 rv;
             // Slots can appear between the two calls. CKR_BUFFER_TOO_SMALL updates slotCount, so
@@ -107,7 +107,7 @@ namespace cz.ralnoria.telvator.pkcs11
             do
             {
                 slots = new UInt32[slotCount];
-                rv = functions.C_GetSlotList(onlyWithToken ? (byte)1 : (byte)0, slots, ref slotCount);
+                rv = functions.C_GetSlotList(onlyWithToken ? P11.CK_TRUE : P11.CK_FALSE, slots, ref slotCount);
                 if (rv != P11.CKR_BUFFER_TOO_SMALL)
                     CheckOK(rv);
             } while (rv == P11.CKR_BUFFER_TOO_SMALL);

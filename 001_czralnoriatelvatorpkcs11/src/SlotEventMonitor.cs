@@ -95,7 +95,7 @@ namespace cz.ralnoria.telvator.pkcs11
             catch(Pkcs11Exception ex) //CKR_CRYPTOKI_NOT_INITIALIZED
             {
                 //"Normal" termination through CancelWaitForSlotEvent through Pkcs11Module.Finalize()
-                if (ex.ErrorCode != 0x190)
+                if (ex.ErrorCode != P11.CKR_CRYPTOKI_NOT_INITIALIZED)
                     err = ex;
             }
             catch (Exception e)

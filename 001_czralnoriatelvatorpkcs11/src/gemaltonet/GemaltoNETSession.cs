@@ -66,9 +66,9 @@ namespace cz.ralnoria.telvator.pkcs11.gemaltonet
                 CheckOK((uint)RV.PIN_INVALID);
                 return;
             }
-            // The user type passed here is 0, and it is used only to choose the exception raised.
+            // The user type passed here is CKU_SO, and it is used only to choose the exception raised.
             CheckOK(pkcs11.functions.C_SetPIN(_Handle, _oldPin, (uint)_oldPin.Length, _newPin, (uint)_newPin.Length),
-                0);
+                CKU_SO);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
             if (TelvaTorEnvironment.Platform == TelvaTorPlatform.LINUX)
             {
                 // On Linux the high vendor bit is set along with OS locking.
-                args.flags = 0x80000002; // OS lock
+                args.flags = CKF_ENABLE_DYNAMIC_SLOTLIST | CKF_OS_LOCKING_OK; // OS lock
             }
             else
             {

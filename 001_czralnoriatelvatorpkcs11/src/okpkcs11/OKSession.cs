@@ -28,7 +28,7 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
 
         public override int DataObjectMaxSize
         {
-            get { return 32764; }
+            get { return OKDataObject.MAX_SIZE_IN_BYTES; }
         }
 
         protected override Pkcs11Object NewObjectInstance(UInt32 cls, UInt32 hObject)

@@ -85,8 +85,8 @@ namespace cz.ralnoria.telvator.pkcs11.windows
       {
         IntPtr hKey = IntPtr.Zero;
         // Tries key spec 1 (AT_KEYEXCHANGE) first and falls back to 2 (AT_SIGNATURE).
-        if (!CryptGetUserKey(hProv, 1, ref hKey))
-          if (!CryptGetUserKey(hProv, 2, ref hKey))
+        if (!CryptGetUserKey(hProv, (uint)CspLegacyKeySpec.AT_KEYEXCHANGE, ref hKey))
+          if (!CryptGetUserKey(hProv, (uint)CspLegacyKeySpec.AT_SIGNATURE, ref hKey))
             return false;
         bool ret = GetKeySpec(hKey, ref keySpec);
         CryptDestroyKey(hKey);
