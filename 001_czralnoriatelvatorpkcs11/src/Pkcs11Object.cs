@@ -179,8 +179,7 @@ namespace cz.ralnoria.telvator.pkcs11
             set
             {
                 // A null label is written as an empty string rather than omitted.
-                string str = (value == null ? "" : value);
-                WriteAttribute(P11.CKA_LABEL, str);
+                WriteAttribute(P11.CKA_LABEL, value == null ? "" : value);
             }
         }
 

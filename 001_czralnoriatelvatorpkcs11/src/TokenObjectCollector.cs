@@ -131,8 +131,7 @@ namespace cz.ralnoria.telvator.pkcs11
 
             // Cards already present are read on a background thread, so the register may still be
             // empty right after Init returns.
-            Thread thr = new Thread(new ThreadStart(this.ReadAlreadyPresentCards));
-            thr.Start();
+            new Thread(new ThreadStart(this.ReadAlreadyPresentCards)).Start();
         }
 
         /// <summary>

@@ -163,10 +163,8 @@ namespace cz.ralnoria.telvator.pkcs11.configuration
 
             try
             {
-                object ret = ModulesClass.GetConstructor(new Type[] { ParamClass }).Invoke(
+                return (Pkcs11Module)ModulesClass.GetConstructor(new Type[] { ParamClass }).Invoke(
                    new object[] { pars });
-
-                return (Pkcs11Module)ret;
             }
             catch (TargetInvocationException tie)
             {

@@ -65,7 +65,7 @@ namespace cz.ralnoria.telvator.pkcs11.linux
         /// <summary>
         /// No CSP or KSP name is available on Unix, so these are always null.
         /// </summary>
-        public string CspName { get { return (string)null; } }
-        public string KspName { get { return (string)null; } }
+        public string CspName { get { return null; } }
+        public string KspName { get { return null; } }
     }
 }

@@ -55,7 +55,7 @@ namespace cz.ralnoria.telvator.pkcs11.windows
         // The first call with a null buffer only returns the needed length in ulDataLen.
         if (!CryptGetKeyParam(hKey, KP_ALGID, algid, ref ulDataLen, 0))
           return false;
-        algid = new byte[(long)ulDataLen];
+        algid = new byte[ulDataLen];
         if (!CryptGetKeyParam(hKey, KP_ALGID, algid, ref ulDataLen, 0))
           return false;
         // Reads the first four bytes of the algorithm id as a little-endian UInt32.
