@@ -86,9 +86,9 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         {
             get
             {
-                int blockCount, blockSize, freeBlocks, availableNumObjects;
-                CheckOK(((OKPkcs11)pkcs11).privateFunctions.C_GetDataInfo(this._Id, out blockCount, out blockSize, out freeBlocks, out availableNumObjects));
-                return new DataObjectMemoryInfo(blockCount, blockSize, freeBlocks, availableNumObjects);
+                int total, free, used, header;
+                CheckOK(((OKPkcs11)pkcs11).privateFunctions.C_GetDataInfo(this._Id, out total, out free, out used, out header));
+                return new DataObjectMemoryInfo(total, free, used, header);
             }
         }
 
@@ -131,12 +131,12 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         {
             get
             {
-                int pinMin, pinMax, pinStored, pinNeedChange, pukMin, pukMax, pukStored, pukNeedChange;
-                byte pinBlocked, pukBlocked;
-                CheckOK(((OKPkcs11)pkcs11).privateFunctions.C_GetPinPuk(this._Id, out pinMin, out pinMax, out pinStored, out pinBlocked, out pinNeedChange, out pukMin, out pukMax, out pukStored, out pukBlocked, out pukNeedChange));
-                // Any nonzero blocked byte counts as blocked.
-                var pin = new CardAuthInfo(pinMin, pinMax, pinStored, pinBlocked != P11.CK_FALSE, pinNeedChange);
-                var puk = new CardAuthInfo(pukMin, pukMax, pukStored, pukBlocked != P11.CK_FALSE, pukNeedChange);
+                int pinMax, pinMin, pinReal, pinTriesRemaining, pukMax, pukMin, pukReal, pukTriesRemaining;
+                byte pinChanged, pukChanged;
+                CheckOK(((OKPkcs11)pkcs11).privateFunctions.C_GetPinPuk(this._Id, out pinMax, out pinMin, out pinReal, out pinChanged, out pinTriesRemaining, out pukMax, out pukMin, out pukReal, out pukChanged, out pukTriesRemaining));
+                // Any nonzero changed byte counts as changed.
+                var pin = new CardAuthInfo(pinMax, pinMin, pinReal, pinChanged != P11.CK_FALSE, pinTriesRemaining);
+                var puk = new CardAuthInfo(pukMax, pukMin, pukReal, pukChanged != P11.CK_FALSE, pukTriesRemaining);
                 return new PINPUKInfo(pin, puk);
             }
         }
