@@ -120,9 +120,9 @@ namespace cz.ralnoria.telvator.pkcs11
         /// </summary>
         private Attribute? Find(uint attr)
         {
-            foreach (Attribute tmp in attributes)
-                if (tmp.attr == attr)
-                    return tmp;
+            foreach (Attribute attribute in attributes)
+                if (attribute.attr == attr)
+                    return attribute;
             return null;
         }
 
@@ -192,14 +192,14 @@ namespace cz.ralnoria.telvator.pkcs11
             if (attributes.Count < 1)
                 return Marshal.AllocHGlobal(0);
 
-            int n = Marshal.SizeOf(typeof(P11.CK_ATTRIBUTE)) * attributes.Count;
-            /* need seperate 'ptr' to move in it if calling CopyToHGlobal twice */
-            int ptr = n;
-            for (int tmp = 0; tmp < attributes.Count; tmp++)
-                if (attributes[tmp].bValue != null)
-                    ptr += attributes[tmp].bValue.Length;
+            int valueOffset = Marshal.SizeOf(typeof(P11.CK_ATTRIBUTE)) * attributes.Count;
+            /* need seperate 'totalSize', as 'valueOffset' moves on while the values are copied */
+            int totalSize = valueOffset;
+            for (int i = 0; i < attributes.Count; i++)
+                if (attributes[i].bValue != null)
+                    totalSize += attributes[i].bValue.Length;
 
-            IntPtr dataPtr = Marshal.AllocHGlobal(ptr);
+            IntPtr dataPtr = Marshal.AllocHGlobal(totalSize);
 
             int curPtr = 0;
 
@@ -212,11 +212,11 @@ namespace cz.ralnoria.telvator.pkcs11
                 if (attributes[i].bValue != null)
                 {
                     template.ulValueLen = (uint)attributes[i].bValue.Length;
-                    // n starts at the end of the struct area and advances past each copied value,
-                    // so values are packed back to back in template order.
-                    template.pValue = PtrMath.AddOffsetToPtr(dataPtr, n);
+                    // valueOffset starts at the end of the struct area and advances past each copied
+                    // value, so values are packed back to back in template order.
+                    template.pValue = PtrMath.AddOffsetToPtr(dataPtr, valueOffset);
                     Marshal.Copy(attributes[i].bValue, 0, template.pValue, attributes[i].bValue.Length);
-                    n += attributes[i].bValue.Length;
+                    valueOffset += attributes[i].bValue.Length;
                 }
                 else
                 {

@@ -17,10 +17,10 @@ namespace cz.ralnoria.telvator.pkcs11
         /// <summary>
         /// Constructor
         /// </summary>
-        public CardIssuerAndHolder(string i, string h){
+        public CardIssuerAndHolder(string issuer, string holder){
             // No value is checked; either field may be null.
-            this.Issuer = i;
-            this.Holder = h;
+            this.Issuer = issuer;
+            this.Holder = holder;
         }
     }
 }

@@ -100,14 +100,14 @@ namespace cz.ralnoria.telvator.pkcs11
             KeySizeStat kss;
             // Builds one entry per distinct modulus size. Example: slots of 2048 used, 2048 free
             // and 1024 free give 2048 with total 2, used 1, free 1, and 1024 with total 1, free 1.
-            foreach(var i in slots)
+            foreach(var slot in slots)
             {
                 kss = null;
                 // Missing sizes get a new stat object; existing ones are updated in place.
-                if (this.DifferentSizes.ContainsKey(i.ModulusBitSize) == false) { kss = new KeySizeStat(); } else { kss = this.DifferentSizes[i.ModulusBitSize]; }
+                if (this.DifferentSizes.ContainsKey(slot.ModulusBitSize) == false) { kss = new KeySizeStat(); } else { kss = this.DifferentSizes[slot.ModulusBitSize]; }
                 kss.total += 1;
-                if (i.Occupied) { kss.used += 1; } else { kss.free += 1; }
-                this.DifferentSizes[i.ModulusBitSize] = kss;
+                if (slot.Occupied) { kss.used += 1; } else { kss.free += 1; }
+                this.DifferentSizes[slot.ModulusBitSize] = kss;
             }
         }
     }

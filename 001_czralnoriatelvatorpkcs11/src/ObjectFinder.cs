@@ -7,7 +7,7 @@ namespace cz.ralnoria.telvator.pkcs11
     /// </summary>
     public class ObjectFinder
     {
-        private Session s;
+        private Session session;
 
         /// <summary>
         /// Object class
@@ -21,7 +21,7 @@ namespace cz.ralnoria.telvator.pkcs11
         /// Object CKA_APPLICATION value
         /// </summary>
         public string AppId;
-        internal ObjectFinder(Session s) { this.s = s; }
+        internal ObjectFinder(Session session) { this.session = session; }
         /// <summary>
         /// Find PKCS#11 objects
         /// </summary>
@@ -35,7 +35,7 @@ namespace cz.ralnoria.telvator.pkcs11
             // The application ID is matched as a string value of CKA_APPLICATION.
             if(AppId != null)
                 templ.AddString((uint)P11.CKAttribute.APPLICATION, AppId);
-            return s.FindByTemplate(templ);
+            return session.FindByTemplate(templ);
         }
     }
 }

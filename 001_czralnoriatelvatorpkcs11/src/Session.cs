@@ -72,27 +72,27 @@ namespace cz.ralnoria.telvator.pkcs11
         /// A null PIN gives a null buffer with length 0, which lets C_Login use a protected
         /// authentication path instead of a typed PIN.
         /// </summary>
-        protected byte[] GetPinBytes(string p, out uint l)
+        protected byte[] GetPinBytes(string pin, out uint length)
         {
-            if (p == null)
+            if (pin == null)
             {
-                l = 0;
+                length = 0;
                 return null;
             }
             else
             {
                 // The PIN is sent as UTF-8 bytes, so non-ASCII characters take more than one byte
                 // each.
-                byte[] bytes = Encoding.UTF8.GetBytes(p);
-                l = (uint)bytes.Length;
+                byte[] bytes = Encoding.UTF8.GetBytes(pin);
+                length = (uint)bytes.Length;
                 return bytes;
             }
         }
         private void Login(uint userType, string pin)
         {
-            uint l;
-            byte[] bytes = GetPinBytes(pin, out l);
-            CheckOK(pkcs11.functions.C_Login(_Handle, userType, bytes, l), userType);
+            uint pinLength;
+            byte[] bytes = GetPinBytes(pin, out pinLength);
+            CheckOK(pkcs11.functions.C_Login(_Handle, userType, bytes, pinLength), userType);
         }
         /// <summary>
         /// Login user

@@ -52,12 +52,12 @@ namespace cz.ralnoria.telvator.pkcs11
         public Slot[] SlotsToCheckOnStart;
 
         //Creates dummy empty handlers
-        private void Whatever() { }
+        private void EmptyHandler() { }
         /// <summary>
         /// No-op handlers keep every event non-null, so raising one needs no null check.
         /// </summary>
-        private void Whatever(Slot s) { }
-        private void Whatever(SlotEventMonitor monitor, Exception error) { }
+        private void EmptyHandler(Slot s) { }
+        private void EmptyHandler(SlotEventMonitor monitor, Exception error) { }
 
         /// <summary>
         /// Creates new event monitor.
@@ -68,10 +68,10 @@ namespace cz.ralnoria.telvator.pkcs11
             this.pkcs11 = pkcs11;
 
             //Register empty handlers to prevent later NULL dereference
-            CardInserted += new SlotEventHandler(Whatever);
-            CardRemoved += new SlotEventHandler(Whatever);
-            SlotDisappeared +=new SlotDisappearedEventHandler(Whatever);
-            ThreadTerminated += new SlotMonitorThreadTerminatedEventHandler(Whatever);
+            CardInserted += new SlotEventHandler(EmptyHandler);
+            CardRemoved += new SlotEventHandler(EmptyHandler);
+            SlotDisappeared +=new SlotDisappearedEventHandler(EmptyHandler);
+            ThreadTerminated += new SlotMonitorThreadTerminatedEventHandler(EmptyHandler);
 
             // The thread is only built here, not started; Start runs it, and a Thread can be
             // started only once.

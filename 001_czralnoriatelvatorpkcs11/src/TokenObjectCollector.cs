@@ -22,10 +22,10 @@ namespace cz.ralnoria.telvator.pkcs11
         /// </summary>
         public UserObjectClass TokenObject { get { return this.tokenObject; } }
 
-        internal TokenObjectCollectorElement(ulong s, UserObjectClass o)
+        internal TokenObjectCollectorElement(ulong slotId, UserObjectClass tokenObject)
         {
-            this.slotId = s;
-            this.tokenObject = o;
+            this.slotId = slotId;
+            this.tokenObject = tokenObject;
         }
     }
    
@@ -77,7 +77,7 @@ namespace cz.ralnoria.telvator.pkcs11
         /// Subscribed in the constructor so CardStateChanged is never null and can be raised
         /// without a null check.
         /// </summary>
-        private void Whatever(object sender, bool cardIsBusy)
+        private void EmptyHandler(object sender, bool cardIsBusy)
         {
         }
 
@@ -95,7 +95,7 @@ namespace cz.ralnoria.telvator.pkcs11
             this.objectsInSlots = new Dictionary<ulong, List<UserObjectClass>>();
             // Without this no-op subscriber, raising CardStateChanged with no listeners would
             // throw NullReferenceException.
-            this.CardStateChanged += this.Whatever;
+            this.CardStateChanged += this.EmptyHandler;
 
             // Определение типа PKCS поиска по атрибуту CKA_CLASS.
             if (typeof(CertificateObject).IsAssignableFrom(typeof(Pkcs11ObjectClass))) { this.pkcsObjectClass = ObjectClass.CERTIFICATE; }
@@ -229,12 +229,12 @@ namespace cz.ralnoria.telvator.pkcs11
                         ObjectFinder fndr = s.CreateFinder();
 
                         fndr.Class = this.pkcsObjectClass;
-                        foreach (var c in fndr.Find())
+                        foreach (var found in fndr.Find())
                         {
                             // The cast holds only if the finder returns objects of the class
                             // chosen by pkcsObjectClass; a mismatch throws and ends the scan
                             // through the catch below.
-                            Pkcs11ObjectClass pkcsObject = (Pkcs11ObjectClass)c;
+                            Pkcs11ObjectClass pkcsObject = (Pkcs11ObjectClass)found;
 
                             // Инстанциировать объект целевого пользовательского класса
                             UserObjectClass obj = this.createUserObjectInstance.Invoke(pkcsObject, slot);
@@ -289,17 +289,17 @@ namespace cz.ralnoria.telvator.pkcs11
             // enumeration before card events can update the register.
             lock (this.objectsInSlotsLock)
             {
-                foreach (ulong i in objectsInSlots.Keys)
+                foreach (ulong slotId in objectsInSlots.Keys)
                 {
-                    if (this.objectsInSlots[i] == null)
+                    if (this.objectsInSlots[slotId] == null)
                     {
                         continue;
                     }
                     else
                     {
-                        foreach (UserObjectClass s in this.objectsInSlots[i])
+                        foreach (UserObjectClass tokenObject in this.objectsInSlots[slotId])
                         {
-                            yield return new TokenObjectCollectorElement<UserObjectClass>(i, s);
+                            yield return new TokenObjectCollectorElement<UserObjectClass>(slotId, tokenObject);
                         }
                     }
                 }
@@ -313,17 +313,17 @@ namespace cz.ralnoria.telvator.pkcs11
         {
             lock (this.objectsInSlotsLock)
             {
-                foreach (ulong i in objectsInSlots.Keys)
+                foreach (ulong slotId in objectsInSlots.Keys)
                 {
-                    if (this.objectsInSlots[i] == null)
+                    if (this.objectsInSlots[slotId] == null)
                     {
                         continue;
                     }
                     else
                     {
-                        foreach (UserObjectClass s in this.objectsInSlots[i])
+                        foreach (UserObjectClass tokenObject in this.objectsInSlots[slotId])
                         {
-                            yield return new TokenObjectCollectorElement<UserObjectClass>(i, s);
+                            yield return new TokenObjectCollectorElement<UserObjectClass>(slotId, tokenObject);
                         }
                     }
                 }

@@ -113,8 +113,8 @@ namespace cz.ralnoria.telvator.pkcs11.configuration
 
                 foreach (FieldInfo info in infos)
                 {
-                    Pkcs11DriverUIParam up = new Pkcs11DriverUIParam();
-                    up.Name = info.Name;
+                    Pkcs11DriverUIParam uiParam = new Pkcs11DriverUIParam();
+                    uiParam.Name = info.Name;
 
                     object[] attribs = info.GetCustomAttributes(
                         typeof(DriverParamField), true);
@@ -122,24 +122,24 @@ namespace cz.ralnoria.telvator.pkcs11.configuration
                         attribs[0] is DriverParamField)
                     {
                         DriverParamField dpf = (DriverParamField)attribs[0];
-                        up.Mandatory = dpf.Mandatory;
-                        up.LocalizedName = Resources.ResourceManager.GetString(
+                        uiParam.Mandatory = dpf.Mandatory;
+                        uiParam.LocalizedName = Resources.ResourceManager.GetString(
                            dpf.ResourceKeyForName, Resources.Culture);
                         if (dpf.SelectFile != DriverParamFieldSelectFileType.None)
                             TranslateSelectFileToFilter(dpf.SelectFile,
-                                out up.SelectFileFilter,
-                                out up.SelectDefaultExt);
+                                out uiParam.SelectFileFilter,
+                                out uiParam.SelectDefaultExt);
                     }
                     else
                     {
-                        up.LocalizedName = info.Name;
-                        up.Mandatory = true;
+                        uiParam.LocalizedName = info.Name;
+                        uiParam.Mandatory = true;
                     }
 
                     // Non-string field values give a null InitValue.
-                    up.InitValue = info.GetValue(pars) as String;
+                    uiParam.InitValue = info.GetValue(pars) as String;
 
-                    paramList.Add(up);
+                    paramList.Add(uiParam);
                 }
 
                 return paramList.ToArray();
@@ -409,20 +409,20 @@ namespace cz.ralnoria.telvator.pkcs11.configuration
                 }
             }
             /* jsou v numericIds */
-            int[] a = numericIds.ToArray();
-            Array.Sort(a);
+            int[] sortedIds = numericIds.ToArray();
+            Array.Sort(sortedIds);
             int res = 1;
-            for (int i = 0; i < a.Length; i++)
+            for (int i = 0; i < sortedIds.Length; i++)
             {
                 // Skips zero, negatives and duplicates, which sort before the candidate.
-                if (res > a[i])
+                if (res > sortedIds[i])
                     continue;
-                if (res == a[i])
+                if (res == sortedIds[i])
                 {
                     res++;
                     continue;
                 }
-                if ((res < a[i]))
+                if ((res < sortedIds[i]))
                     break;
             }
             return res;
@@ -520,11 +520,11 @@ namespace cz.ralnoria.telvator.pkcs11.configuration
 
         public String GetDefaultModuleId(String applicationId)
         {
-            String s = cfg[defaultsNode + ConfigFile.PathSeparator + applicationId];
+            String moduleId = cfg[defaultsNode + ConfigFile.PathSeparator + applicationId];
             // An empty stored value is treated the same as no default.
-            if (s == null || s.Length < 1)
+            if (moduleId == null || moduleId.Length < 1)
                 return null;
-            return s;
+            return moduleId;
         }
 
         /// <summary>

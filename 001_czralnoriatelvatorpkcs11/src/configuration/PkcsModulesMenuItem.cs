@@ -60,12 +60,12 @@ namespace cz.ralnoria.telvator.pkcs11.configuration
             this.DropDownItems.Clear();
             for (int i = 0; i < items.Length; i++)
             {
-                ToolStripMenuItem tmp = new ToolStripMenuItem(items[i].Name);
-                tmp.Tag = items[i].Id;
+                ToolStripMenuItem moduleItem = new ToolStripMenuItem(items[i].Name);
+                moduleItem.Tag = items[i].Id;
                 if (defaultIndex == i)
-                    tmp.Font = new System.Drawing.Font(tmp.Font, System.Drawing.FontStyle.Bold);
-                tmp.Click += new EventHandler(moduleItem_Click);
-                this.DropDownItems.Add(tmp);
+                    moduleItem.Font = new System.Drawing.Font(moduleItem.Font, System.Drawing.FontStyle.Bold);
+                moduleItem.Click += new EventHandler(moduleItem_Click);
+                this.DropDownItems.Add(moduleItem);
             }
             this.DropDownItems.Add(new ToolStripSeparator());
             this.DropDownItems.Add(mSetDef);

@@ -36,7 +36,7 @@ namespace cz.ralnoria.telvator.pkcs11.gemaltonet
         }
         public override void LoginSO(string puk)
         {
-            uint l = 0;
+            uint pukLength = 0;
             byte[] bytes = null;
             if (puk != null)
             {
@@ -48,9 +48,9 @@ namespace cz.ralnoria.telvator.pkcs11.gemaltonet
                     CheckOK((uint)RV.PIN_INVALID);
                     return;
                 }
-                l = (uint)bytes.Length;
+                pukLength = (uint)bytes.Length;
             }
-            CheckOK(pkcs11.functions.C_Login(_Handle, (uint)CKUesrType.CKU_SO, bytes, l), (uint)CKUesrType.CKU_SO);
+            CheckOK(pkcs11.functions.C_Login(_Handle, (uint)CKUesrType.CKU_SO, bytes, pukLength), (uint)CKUesrType.CKU_SO);
         }
         public override void SetPIN(string oldPin, string newPin, bool settingUserPin)
         {

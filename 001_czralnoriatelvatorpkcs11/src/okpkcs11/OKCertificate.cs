@@ -26,19 +26,19 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
                 info.ContainerName = Id.ToString();
                 info.CspName = OKCSPName;
                 info.CspType = (uint)CspType.PROV_RSA_FULL;
-                ObjectFinder f = _Session.CreateFinder();
-                f.Class = ObjectClass.PUBLIC_KEY;
-                f.Id = Id;
+                ObjectFinder finder = _Session.CreateFinder();
+                finder.Class = ObjectClass.PUBLIC_KEY;
+                finder.Id = Id;
 
-                Pkcs11Object[] o = f.Find();
+                Pkcs11Object[] publicKeys = finder.Find();
 
                 // The result is null unless exactly one public key shares the certificate's ID.
-                if (o == null || o.Length != 1 || !(o[0] is PublicKeyObject))
+                if (publicKeys == null || publicKeys.Length != 1 || !(publicKeys[0] is PublicKeyObject))
                     return null;
 
                 // A public key that can encrypt or wrap makes the pair a key-exchange key;
                 // otherwise it counts as a signature key.
-                if (((PublicKeyObject)o[0]).HasEncryptAttribute || ((PublicKeyObject)o[0]).HasWrapAttribute)
+                if (((PublicKeyObject)publicKeys[0]).HasEncryptAttribute || ((PublicKeyObject)publicKeys[0]).HasWrapAttribute)
                 {
                     info.LegacyKeySpec = CspLegacyKeySpec.AT_KEYEXCHANGE;
                 }

@@ -27,11 +27,11 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         private string formatExePath;
         private void FindFormatExe()
         {
-            TelvaTorInstallationInfo instI = TelvaTorInstallationInfo.ReadInfo();
+            TelvaTorInstallationInfo installInfo = TelvaTorInstallationInfo.ReadInfo();
             string path;
             // Without install info, the format tool is looked for relative to the working
             // directory.
-            if (instI != null && instI.Path != null) path = instI.Path;
+            if (installInfo != null && installInfo.Path != null) path = installInfo.Path;
             else path = "";
             path = Path.Combine(path, "TelvaTorFormat.exe");
             if (File.Exists(path))

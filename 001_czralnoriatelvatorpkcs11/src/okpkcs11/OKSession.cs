@@ -124,7 +124,7 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         {
             // The default certificate is returned as a CKA_ID, so it is matched against the ids of
             // every certificate on the token.
-            UInt32[] hh = FindAllCerts();
+            UInt32[] certHandles = FindAllCerts();
 
             UInt32 sizeBuf = 0;
             // First call with a null buffer only asks for the length; the second call fills the
@@ -133,24 +133,24 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
             if (sizeBuf == 0) // getting certificate is not supported. This is quite rare (new cards). It is safer to assume there is NO default certificate than to throw Exception
                 return null;
 
-            byte[] buf = new byte[sizeBuf];
-            CheckOK(((OKPkcs11)pkcs11).privateFunctions.C_GetDefaultCert(_Handle, buf, ref sizeBuf));
+            byte[] defaultCertId = new byte[sizeBuf];
+            CheckOK(((OKPkcs11)pkcs11).privateFunctions.C_GetDefaultCert(_Handle, defaultCertId, ref sizeBuf));
 
             UInt32 foundHandle = 0;
             var t = new AttributeTemplate().AddNull(P11.CKA_ID);
-            foreach (var h in hh)
+            foreach (var h in certHandles)
             {
                 // The same template is reused for each handle; GetAttributeValue returns a filled
                 // copy that is read straight away.
                 t = GetAttributeValue(h, t);
-                byte[] cert = t.GetBytes(P11.CKA_ID);
+                byte[] certId = t.GetBytes(P11.CKA_ID);
 
                 bool eq = true;
                 // Ids compare byte for byte; a length mismatch means no match.
-                if (cert.Length == buf.Length)
-                    for (int i = 0; i < cert.Length; i++)
+                if (certId.Length == defaultCertId.Length)
+                    for (int i = 0; i < certId.Length; i++)
                     {
-                        if (cert[i] != buf[i]) { eq = false; break; }
+                        if (certId[i] != defaultCertId[i]) { eq = false; break; }
                     }
                 else
                     eq = false;
