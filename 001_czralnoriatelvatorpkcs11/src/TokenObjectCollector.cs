@@ -193,7 +193,7 @@ namespace cz.ralnoria.telvator.pkcs11
         /// Чтение с токена или смарткарты.
         /// </summary>
         /// <param name="slot">Cлот</param>
-        private void ReadCertificatesFromToken(Slot slot)
+        private void ReadObjectsFromToken(Slot slot)
         {
             // The old list is cleared in place first so enumerations holding it see no stale
             // objects while the card is busy.
@@ -261,7 +261,7 @@ namespace cz.ralnoria.telvator.pkcs11
         /// </summary>
         private void OnCardInserted(Slot slot)
         {
-            this.ReadCertificatesFromToken(slot);
+            this.ReadObjectsFromToken(slot);
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace cz.ralnoria.telvator.pkcs11
             // Сканировать все смарткарты которые присутствуют на момент запуска.
             foreach (var slot in slots)
             {
-                this.ReadCertificatesFromToken(slot);
+                this.ReadObjectsFromToken(slot);
             }
         }
         
