@@ -27,10 +27,10 @@ namespace cz.ralnoria.telvator.pkcs11.gemaltonet
             byte[] res = new byte[puk.Length / 2];
             for (int i = 0; i < res.Length; i++)
             {
-                int r1 = GetHexNum(puk[2 * i]);
-                int r2 = GetHexNum(puk[2 * i + 1]);
-                if (r1 == -1 || r2 == -1) return null;
-                res[i] = (byte)((r1 << 4) | r2);
+                int highNibble = GetHexNum(puk[2 * i]);
+                int lowNibble = GetHexNum(puk[2 * i + 1]);
+                if (highNibble == -1 || lowNibble == -1) return null;
+                res[i] = (byte)((highNibble << 4) | lowNibble);
             }
             return res;
         }

@@ -73,11 +73,11 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         {
             get
             {
-                byte b;
+                byte canSet;
                 var pkcs11 = this.pkcs11 as OKPkcs11;
                 // The private call takes the slot id, not the session handle.
-                CheckOK(pkcs11.privateFunctions.C_CanSetPUK(slotId, out b));
-                return b != P11.CK_FALSE;
+                CheckOK(pkcs11.privateFunctions.C_CanSetPUK(slotId, out canSet));
+                return canSet != P11.CK_FALSE;
             }
         }
 
@@ -89,14 +89,14 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
         {
             AttributeTemplate t = new AttributeTemplate();
             t.AddULONG(P11.CKA_CLASS, P11.CKO_CERTIFICATE);
-            UInt32 templateSizeTmp;
-            IntPtr templatePtr = t.CopyToHGlobal(out templateSizeTmp);
+            UInt32 templateLength;
+            IntPtr templatePtr = t.CopyToHGlobal(out templateLength);
 
             try
             {
                 // The search must be closed with C_FindObjectsFinal whatever happens, and the
                 // template memory freed after that, hence the nested finally blocks.
-                CheckOK(pkcs11.functions.C_FindObjectsInit(_Handle, templatePtr, templateSizeTmp));
+                CheckOK(pkcs11.functions.C_FindObjectsInit(_Handle, templatePtr, templateLength));
                 try
                 {
                     return DoFindHandles();
@@ -234,7 +234,7 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
 
     internal class OKCKA_ID : CKA_ID
     {
-        internal OKCKA_ID(byte[] b) : base(b) { }
+        internal OKCKA_ID(byte[] id) : base(id) { }
 
         public override string ToString()
         {
