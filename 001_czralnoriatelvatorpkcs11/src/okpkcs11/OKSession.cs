@@ -74,9 +74,8 @@ namespace cz.ralnoria.telvator.pkcs11.okpkcs11
             get
             {
                 byte canSet;
-                var pkcs11 = this.pkcs11 as OKPkcs11;
                 // The private call takes the slot id, not the session handle.
-                CheckOK(pkcs11.privateFunctions.C_CanSetPUK(slotId, out canSet));
+                CheckOK((this.pkcs11 as OKPkcs11).privateFunctions.C_CanSetPUK(slotId, out canSet));
                 return canSet != P11.CK_FALSE;
             }
         }
