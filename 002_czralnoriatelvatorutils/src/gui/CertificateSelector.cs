@@ -129,8 +129,7 @@ namespace cz.ralnoria.telvator.utils.gui
                 // store leaves the selection without reappearing in the source list.
                 foreach (X509Certificate2 cert in lstDest.GetCertificates())
                 {
-                    X509Certificate2[] certArr = new X509Certificate2[] { cert };
-                    RmToSourceNoEvent(certArr);
+                    RmToSourceNoEvent(new X509Certificate2[] { cert });
                 }
                 // New values go straight into the destination without the ValidateCertificate
                 // callback. Duplicates are skipped, and certificates the shown store lacks are
@@ -307,9 +306,7 @@ namespace cz.ralnoria.telvator.utils.gui
 
         private void AddSelected()
         {
-            X509Certificate2[] selected =
-                this.lstSource.SelectedCertificates;
-            AddToDest(selected);
+            AddToDest(this.lstSource.SelectedCertificates);
         }
         #endregion
 
@@ -321,8 +318,7 @@ namespace cz.ralnoria.telvator.utils.gui
 
         private void RemoveSelected()
         {
-            X509Certificate2[] selected = this.lstDest.SelectedCertificates;
-            RmToSource(selected);
+            RmToSource(this.lstDest.SelectedCertificates);
         }
 
         private void bRm_Click(object sender, EventArgs e)

@@ -89,8 +89,7 @@ namespace cz.ralnoria.telvator.utils.gui {
             if (pageIndex < 0 || pageIndex >= _pages.Count) {
                 throw new ArgumentOutOfRangeException("pageIndex");
             }
-            WizardPage page = _pages[pageIndex];
-            setActivePage(page);
+            setActivePage(_pages[pageIndex]);
         }
 
         void setActivePage(string newPageName) {
