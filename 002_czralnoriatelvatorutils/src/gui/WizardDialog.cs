@@ -67,10 +67,10 @@ namespace cz.ralnoria.telvator.utils.gui {
                 p.Size = maxPageSize;
             }
             Size borderSize = Size - ClientSize;
-            Size requiredClientSize = maxPageSize + borderSize + new Size(clientWidthMinusPageWidth,clientHeightMinusPageHeight);
-            this.Left -= (requiredClientSize.Width - this.Size.Width)/2;
-            this.Top -= (requiredClientSize.Height - this.Size.Height)/2;
-            this.Size = requiredClientSize;
+            Size requiredSize = maxPageSize + borderSize + new Size(clientWidthMinusPageWidth,clientHeightMinusPageHeight);
+            this.Left -= (requiredSize.Width - this.Size.Width)/2;
+            this.Top -= (requiredSize.Height - this.Size.Height)/2;
+            this.Size = requiredSize;
         }
         /// <summary>
         /// Returns the first page with that Name, so duplicate names always resolve to the earliest
