@@ -168,12 +168,12 @@ namespace cz.ralnoria.telvator.utils.gui {
         /// </summary>
         internal void SetDefaultValues() {
             foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(this)) {
-                DefaultValueAttribute myAttribute =
+                DefaultValueAttribute defaultAttribute =
                    (DefaultValueAttribute)pd.Attributes[typeof(DefaultValueAttribute)];
                 // Properties inherited from base types are skipped so their own defaults are left
                 // alone.
-                if (myAttribute != null && pd.ComponentType == typeof(InfoTable)) {
-                    pd.SetValue(this, myAttribute.Value);
+                if (defaultAttribute != null && pd.ComponentType == typeof(InfoTable)) {
+                    pd.SetValue(this, defaultAttribute.Value);
                 }
             }
         }
