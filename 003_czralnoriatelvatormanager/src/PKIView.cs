@@ -144,13 +144,13 @@ namespace cz.ralnoria.telvator.manager {
       // A null array gives no lines. width must be positive, since a width of zero would never
       // advance i.
       if (b == null) return new string[0];
-      List<string> r = new List<string>();
+      List<string> lines = new List<string>();
       // Each line holds width bytes as two hex digits each. A 256-byte array with width 25 gives
       // 11 lines: ten of 50 characters and a last one of 12.
       for (int i = 0; i < b.Length; i += width) {
-        r.Add(FormatByteArray(b, i, width));
+        lines.Add(FormatByteArray(b, i, width));
       }
-      return r.ToArray();
+      return lines.ToArray();
     }
 
     /// <summary>

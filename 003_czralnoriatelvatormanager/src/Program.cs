@@ -167,19 +167,19 @@ namespace cz.ralnoria.telvator.manager {
 
     public void UpdateSlotList(Slot[] slots){
       // Slot ids must be unique in the incoming array; Dictionary.Add throws on a duplicate Id.
-      Dictionary<ulong, Slot> buffer = new Dictionary<ulong, Slot>();
+      Dictionary<ulong, Slot> unmatchedSlots = new Dictionary<ulong, Slot>();
       foreach(Slot cr in slots) 
-        buffer.Add(cr.Id, cr);
+        unmatchedSlots.Add(cr.Id, cr);
 
       bool currentSlotRemoved = false;
       List<ReaderNode> newList = new List<ReaderNode>();
       // Rebuilds the node list in the old order and keeps existing nodes, so their state and
       // sub-nodes survive; only the Slot is replaced by the fresh object with the same Id.
       foreach(ReaderNode n in readerNodes) {
-        if(buffer.ContainsKey(n.Slot.Id)) {
-          n.Slot = buffer[n.Slot.Id];
+        if(unmatchedSlots.ContainsKey(n.Slot.Id)) {
+          n.Slot = unmatchedSlots[n.Slot.Id];
           newList.Add(n);
-          buffer.Remove(n.Slot.Id);
+          unmatchedSlots.Remove(n.Slot.Id);
         } else {
           if(selectedNode != null && selectedNode.Slot == n.Slot) currentSlotRemoved = true;
           // The rows of a reader that went away are disposed, with its sub-rows.
@@ -187,9 +187,9 @@ namespace cz.ralnoria.telvator.manager {
           n.Dispose();
         }
       }
-      // Slots left in the buffer are readers the menu did not know yet.
+      // Slots still unmatched are readers the menu did not know yet.
       foreach(Slot s in slots)
-        if(buffer.ContainsKey(s.Id)) newList.Add(new ReaderNode(this, s));
+        if(unmatchedSlots.ContainsKey(s.Id)) newList.Add(new ReaderNode(this, s));
       readerNodes = newList;
 
       Controls.Clear();
