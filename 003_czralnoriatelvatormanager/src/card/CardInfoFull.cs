@@ -153,15 +153,13 @@ namespace cz.ralnoria.telvator.manager.card
             objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
-                PrivateKeyObject prKey = (PrivateKeyObject)o;
-                AddPrivateKey(prKey);
+                AddPrivateKey((PrivateKeyObject)o);
             }
             f.Class = ObjectClass.CERTIFICATE;
             objects = f.Find();
             foreach (Pkcs11Object o in objects)
             {
-                CertificateObject cert = (CertificateObject)o;
-                AddCertificate(cert);
+                AddCertificate((CertificateObject)o);
             }
 
             foreach (var p in pkiObjects)
@@ -329,8 +327,7 @@ namespace cz.ralnoria.telvator.manager.card
             ObjectFinder f = session.CreateFinder();
             f.Class = ObjectClass.PRIVATE_KEY;
             f.Id = id;
-            Pkcs11Object[] objects = f.Find();
-            return objects.Length > 0;
+            return f.Find().Length > 0;
         }
 
         /// <summary>
@@ -350,8 +347,7 @@ namespace cz.ralnoria.telvator.manager.card
         /// </summary>
         private void ImportPkcs12Proc(object o)
         {
-            CKA_ID id = session.CreateRandomCKA_ID();
-            byte[] idBytes = id.Bytes;
+            byte[] idBytes = session.CreateRandomCKA_ID().Bytes;
             ImportPkcs12Param par = (ImportPkcs12Param)o;
 
             PrivateKeyObject pk = PrivateKeyObject.Create(session, idBytes, par.PrivateKey, null);
