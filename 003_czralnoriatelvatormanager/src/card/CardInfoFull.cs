@@ -355,13 +355,13 @@ namespace cz.ralnoria.telvator.manager.card
 
             // Set just before the certificate is created: once the public key exists the entry is
             // kept even if the certificate fails.
-            bool issueAdditionalInfo = false;
+            bool publicKeyCreated = false;
             try
             {
                 PublicKeyObject pub = PublicKeyObject.Create(session, idBytes, par.PublicKey, null);
                 pkiObjects[pub.Id].PubKey = pub;
 
-                issueAdditionalInfo = true;
+                publicKeyCreated = true;
                 CertificateObject cert = CertificateObject.Create(session, idBytes, par.X509, null);
                 pkiObjects[cert.Id].Cert = cert;
             }
@@ -369,7 +369,7 @@ namespace cz.ralnoria.telvator.manager.card
             {
                 // If the public key step failed and the private key is not on the card, the entry
                 // is dropped; otherwise it is refreshed from the card.
-                if (!issueAdditionalInfo && !PrivateKeyExists(pk.Id))
+                if (!publicKeyCreated && !PrivateKeyExists(pk.Id))
                 {
                     // odstranis key z listu
                     pkiObjects.Remove(pk.Id);
