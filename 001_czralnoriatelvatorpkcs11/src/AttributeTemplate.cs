@@ -224,8 +224,7 @@ namespace cz.ralnoria.telvator.pkcs11
                     template.ulValueLen = 0;
                     template.pValue = IntPtr.Zero;
                 }
-                IntPtr tmpPtr = PtrMath.AddOffsetToPtr(dataPtr, curPtr);
-                Marshal.StructureToPtr(template, tmpPtr, false);
+                Marshal.StructureToPtr(template, PtrMath.AddOffsetToPtr(dataPtr, curPtr), false);
                 curPtr += Marshal.SizeOf(typeof(P11.CK_ATTRIBUTE));
             }
             return dataPtr;
@@ -241,8 +240,7 @@ namespace cz.ralnoria.telvator.pkcs11
                 return;
             for (int i = 0, curOffset = 0; i < count; i++)
             {
-                IntPtr tmpPtr = PtrMath.AddOffsetToPtr(ptr, curOffset);                
-                P11.CK_ATTRIBUTE template = (P11.CK_ATTRIBUTE) Marshal.PtrToStructure(tmpPtr, typeof(P11.CK_ATTRIBUTE));
+                P11.CK_ATTRIBUTE template = (P11.CK_ATTRIBUTE) Marshal.PtrToStructure(PtrMath.AddOffsetToPtr(ptr, curOffset), typeof(P11.CK_ATTRIBUTE));
                 // A length of 0xFFFFFFFF marks an attribute the module could not return; it is
                 // skipped, so HasAttr is false for it afterwards.
                 if (template.ulValueLen != 0xFFFFFFFF)

@@ -153,7 +153,7 @@ namespace cz.ralnoria.telvator.pkcs11
             this.DataSize = DataSize;
             this.ReservedSize = ReservedSize;
             this.IsPrivate = IsPrivate;
-            this.Label = Label; ;
+            this.Label = Label;
         }
     }
 }
