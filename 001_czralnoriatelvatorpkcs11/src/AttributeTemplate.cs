@@ -201,7 +201,7 @@ namespace cz.ralnoria.telvator.pkcs11
 
             IntPtr dataPtr = Marshal.AllocHGlobal(totalSize);
 
-            int curPtr = 0;
+            int curOffset = 0;
 
             for (int i = 0; i < attributes.Count; i++)
             {
@@ -224,8 +224,8 @@ namespace cz.ralnoria.telvator.pkcs11
                     template.ulValueLen = 0;
                     template.pValue = IntPtr.Zero;
                 }
-                Marshal.StructureToPtr(template, PtrMath.AddOffsetToPtr(dataPtr, curPtr), false);
-                curPtr += Marshal.SizeOf(typeof(P11.CK_ATTRIBUTE));
+                Marshal.StructureToPtr(template, PtrMath.AddOffsetToPtr(dataPtr, curOffset), false);
+                curOffset += Marshal.SizeOf(typeof(P11.CK_ATTRIBUTE));
             }
             return dataPtr;
         }

@@ -357,12 +357,12 @@ namespace cz.ralnoria.telvator.pkcs11
         internal byte[] Decrypt(uint hKey, byte[] ciphertext)
         {           
             //Set the decryption mechanism to CKM_RSA_PKCS.            
-            CK_MECHANISM fMechanism;
+            CK_MECHANISM mechanism;
             // The mechanism is always RSA PKCS#1 v1.5, which has no parameters.
-            fMechanism.mechanism = (uint)CKM.RSA_PKCS;
-            fMechanism.pParameter = IntPtr.Zero;
-            fMechanism.ulParameterLen = 0;
-            CheckOK(pkcs11.functions.C_DecryptInit(this._Handle, ref fMechanism, hKey));
+            mechanism.mechanism = (uint)CKM.RSA_PKCS;
+            mechanism.pParameter = IntPtr.Zero;
+            mechanism.ulParameterLen = 0;
+            CheckOK(pkcs11.functions.C_DecryptInit(this._Handle, ref mechanism, hKey));
             //First: get length
             uint plaintextlen = 0;
             // A null output buffer makes the token report the needed length without decrypting.

@@ -226,10 +226,10 @@ namespace cz.ralnoria.telvator.pkcs11
                     // Попытаться открыть сессию и сканировать объекты
                     using (Session s = slot.OpenSerialSession(false))
                     {
-                        ObjectFinder fndr = s.CreateFinder();
+                        ObjectFinder finder = s.CreateFinder();
 
-                        fndr.Class = this.pkcsObjectClass;
-                        foreach (var found in fndr.Find())
+                        finder.Class = this.pkcsObjectClass;
+                        foreach (var found in finder.Find())
                         {
                             // The cast holds only if the finder returns objects of the class
                             // chosen by pkcsObjectClass; a mismatch throws and ends the scan
@@ -237,12 +237,12 @@ namespace cz.ralnoria.telvator.pkcs11
                             Pkcs11ObjectClass pkcsObject = (Pkcs11ObjectClass)found;
 
                             // Инстанциировать объект целевого пользовательского класса
-                            UserObjectClass obj = this.createUserObjectInstance.Invoke(pkcsObject, slot);
+                            UserObjectClass userObject = this.createUserObjectInstance.Invoke(pkcsObject, slot);
 
                             // The factory may return null to skip an object.
-                            if (obj != null)
+                            if (userObject != null)
                             {
-                                this.objectsInSlots[slot.Id].Add(obj);
+                                this.objectsInSlots[slot.Id].Add(userObject);
                             }
                         }
                     }
