@@ -226,10 +226,8 @@ namespace cz.ralnoria.telvator.utils {
 
             CardDetectionNative.CardDescriptionNative card_desc_native;
 
-            CardDetectionNative.ErrorCode err_code =
-                CardDetectionNative.GetCardDescription(atr, atr.Length, 
-                    CardDetectionNative.CtlTransmitProc, cardHandle, out card_desc_native);
-            CheckError("CardDescription", err_code);
+            CheckError("CardDescription", CardDetectionNative.GetCardDescription(atr, atr.Length, 
+                CardDetectionNative.CtlTransmitProc, cardHandle, out card_desc_native));
 
             int aidLength = card_desc_native.cardManagerAIDLength;
             byte[] cardManagerAID = null;

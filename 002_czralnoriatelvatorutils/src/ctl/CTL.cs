@@ -205,8 +205,7 @@ namespace cz.ralnoria.telvator.utils.ctl
             // that many bytes for UTF-16 text.
             int bufSize = 0;
             CheckError("ListReaders", CTLNative.ListReaders(null, ref bufSize));
-            int retBufferLen = bufSize * sizeof(char);
-            byte[] readers = new byte[retBufferLen];
+            byte[] readers = new byte[bufSize * sizeof(char)];
             CheckError("ListReaders", CTLNative.ListReaders(readers, ref bufSize));
 
             string readersStr = System.Text.Encoding.Unicode.GetString(readers);

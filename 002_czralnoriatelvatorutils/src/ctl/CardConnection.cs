@@ -41,12 +41,11 @@ namespace cz.ralnoria.telvator.utils.ctl
             int recvBuffLen = 256 + 2;
             byte[] recvBuff = new byte[recvBuffLen];
             int sw;
-            CTL.ErrorCode errCode = internalCC.Transmit(InternalPtr,
+            CTL.CheckError("CardConnection.Transmit()", internalCC.Transmit(InternalPtr,
                     apdu,
                     apdu.Length,
                     recvBuff,
-                    ref recvBuffLen, out sw);
-            CTL.CheckError("CardConnection.Transmit()", errCode);
+                    ref recvBuffLen, out sw));
 
             byte[] retBuff;
             // recvBuffLen is updated by the native call to the actual response length; zero gives
@@ -63,8 +62,7 @@ namespace cz.ralnoria.telvator.utils.ctl
         }
         public Response SendAPDU(byte cla, byte ins, byte p1, byte p2, byte[] data, int le)
         {
-            byte[] buff = prepareSendBuffer(cla, ins, p1, p2, data, le);
-            return SendAPDU(buff);
+            return SendAPDU(prepareSendBuffer(cla, ins, p1, p2, data, le));
         }
 
         public void Lock()
@@ -118,8 +116,7 @@ namespace cz.ralnoria.telvator.utils.ctl
         private static byte[] prepareSendBuffer(byte cla, byte ins, byte p1, byte p2, byte[] data, int le)
         {
             int buffLen = 4 + ((data == null) ? 0 : (1 + data.Length));
-            int leLenAdd = (le < 0) ? 0 : 1;
-            buffLen += leLenAdd;
+            buffLen += (le < 0) ? 0 : 1;
 
             byte[] sendBuff = new byte[buffLen];
             int offset = 0;

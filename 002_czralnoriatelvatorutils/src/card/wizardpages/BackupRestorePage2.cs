@@ -120,8 +120,7 @@ namespace cz.ralnoria.telvator.utils.card.wizardpages
 
         public static void ShowFileTooLargeError(IWin32Window owner, long freePublic, long freePrivate, long fileSize)
         {
-            string msg = string.Format(Resources.exDataFileTooLarge, freePublic, freePrivate, fileSize);
-            TelvaTorApplication.ShowError(owner, msg);
+            TelvaTorApplication.ShowError(owner, string.Format(Resources.exDataFileTooLarge, freePublic, freePrivate, fileSize));
         }
 
         /// <summary>
