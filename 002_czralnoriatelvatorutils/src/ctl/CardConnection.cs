@@ -35,7 +35,7 @@ namespace cz.ralnoria.telvator.utils.ctl
         {
             // A null apdu passes this check but fails on apdu.Length below.
             if (apdu != null && apdu.Length > 255)
-                throw new ArgumentOutOfRangeException("apdu", "Maximum length of apdu is " + 255);
+                throw new ArgumentOutOfRangeException("apdu", "Maximum length of apdu is 255");
 
             // Room for 256 response data bytes plus the two status word bytes, e.g. 256 + 2 = 258.
             int recvBuffLen = 256 + 2;
@@ -88,7 +88,7 @@ namespace cz.ralnoria.telvator.utils.ctl
         public Response PinPadVerify(byte pinOffset, byte[] apdu)
         {
             if (apdu != null && apdu.Length > 255)
-                throw new ArgumentOutOfRangeException("apdu", "Maximum length of apdu is " + 255);
+                throw new ArgumentOutOfRangeException("apdu", "Maximum length of apdu is 255");
 
             int sw;
             CTL.CheckError("PinPadVerify", internalCC.PinPadVerify(InternalPtr,
@@ -100,7 +100,7 @@ namespace cz.ralnoria.telvator.utils.ctl
             byte currentPinOffset, byte newPinOffset, byte[] apdu)
         {
             if (apdu != null && apdu.Length > 255)
-                throw new ArgumentOutOfRangeException("apdu", "Maximum length of apdu is " + 255);
+                throw new ArgumentOutOfRangeException("apdu", "Maximum length of apdu is 255");
 
             int sw;
             CTL.CheckError("PinPadModify", internalCC.PinPadModify(InternalPtr,
